@@ -1,0 +1,131 @@
+using System;
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Data;
+using System.Windows.Markup;
+using System.Windows.Media;
+using System.Windows.Media.Animation;
+using Veldedor.Core.Model;
+using Veldedor.Core.Model.Repositories;
+
+namespace Veldedor.Core.Helpers
+{
+    /// <summary>
+    /// Maps an EPoiPicto category to a vector pictogram. The constructor is private, so only one
+    /// shared instance exists, reached through Instance.
+    /// </summary>
+    public class EPoiPictoToPathConverter : MarkupExtension, IValueConverter
+    {
+        #region private static readonly
+
+        private static readonly EPoiPictoToPathConverter _instance = new EPoiPictoToPathConverter();
+
+        #endregion
+
+        #region Constructor
+        public static EPoiPictoToPathConverter Instance
+        {
+            get
+            {
+                return _instance;
+            }
+        }
+
+        private EPoiPictoToPathConverter() { }
+
+        #endregion
+
+        #region Public functions
+
+        /// <summary>
+        /// Returns itself, so XAML receives this converter instance.
+        /// </summary>
+        public override object ProvideValue(IServiceProvider serviceProvider)
+        {
+            return this;
+        }
+
+        /// <summary>
+        /// A null value gives null. A category without a case, such as Info, gets the empty
+        /// PathGeometry instead: a non-null geometry that draws nothing.
+        /// </summary>
+        public object Convert(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture)
+        {
+            if (value == null) { return null; };
+            // The value must unbox to EPoiPicto or the cast throws InvalidCastException.
+            EPoiPicto ValueParsed = (EPoiPicto)value;
+            // Fallback for unmatched categories. A fresh empty instance is created on each call.
+            Geometry geometry = new PathGeometry();
+
+
+            // The figures have different extents: about 21 by 18 units for Economie against about
+            // 36 by 10 for ANRU. A Path drawn without stretching therefore renders them at
+            // different scales.
+            switch (ValueParsed)
+            {
+                case EPoiPicto.Economie:
+                    // Line breaks and tabs in the verbatim strings count as separators in path
+                    // markup.
+                    geometry = Geometry.Parse(@"M18.7,10.1L21,6.1v11.4c0,0.6-0.4,1-1,1H1c-0.6,0-1-0.4-1-1V6.1l1.9,4c0.2,0.4,0.5,0.4,0.9,0.4H5v1h2v-1h7v1
+	h2v-1h1.8C18.2,10.5,18.5,10.5,18.7,10.1z M19.4,3.5c0.7,0,1.2,0.8,0.9,1.4L18,9.5h-2v-1h-2v1H7v-1H5v1H3L0.7,4.9
+	C0.4,4.3,0.9,3.5,1.6,3.5h1.5c1-1,3.9-3.5,7.5-3.5c2.6,0,4.9,1.4,7.1,3.5H19.4z M15.5,3.2c-1.5-1-3.1-2-4.8-2c-2.1,0-3.9,1-5.1,2
+	H15.5z");
+                    break;
+
+                case EPoiPicto.Equipement:
+                    geometry = Geometry.Parse(@"M10,0L0,5.1v14.2h20V5L10,0z M10.2,1.9c1.4,0,2.5,1.1,2.5,2.5c0,1.4-1.1,2.5-2.5,2.5S7.7,5.8,7.7,4.4
+	C7.7,3,8.8,1.9,10.2,1.9z M15,7.3v7h-4v-7H15z M5,7.3h4v7H5V7.3z M2,15.3h16v1H2V15.3z M19,18.3H1v-1h18V18.3z M11.7,4.6h-2l0,0V3.9
+	V2.6l0.6,1.3L11.7,4.6z");
+                    break;
+
+                case EPoiPicto.Logement:
+                    geometry = Geometry.Parse(@"M1.5,4v15h6v-5h3v5h6V4H1.5z M6.5,17h-3v-3h3V17z M6.5,13h-3v-3h3V13z M6.5,9h-3V6h3V9z M10.5,13h-3v-3h3V13z M10.5,9h-3V6h3V9z M14.5,17h-3v-3h3V17z M14.5,13h-3v-3h3V13z M14.5,9h-3V6h3V9z M19,3H0l3-3h13L19,3z");
+                    break;
+
+                case EPoiPicto.Mobilité:
+                    // This path is shared by Mobilité and NetworkMobilité here and by the default
+                    // case of EModeToPictoConverter. Change all three together to keep the icons
+                    // alike.
+                    geometry = Geometry.Parse(@"M8,10.4H2v-6h6V10.4z M16,10.4h-6v-6h6V10.4z M5.1,16.5c0,0.6-0.4,1-1,1s-1-0.4-1-1c0-0.6,0.4-1,1-1
+	S5.1,15.9,5.1,16.5z M16.1,16.5c0,0.6-0.4,1-1,1c-0.6,0-1-0.4-1-1c0-0.6,0.4-1,1-1C15.6,15.5,16.1,15.9,16.1,16.5z M18,4.1
+	C18,2.1,13.6,0,8.9,0S0,2.1,0,4.1v14.2h2v2h2v-2h10v2h2v-2h2V4.1z");
+                    break;
+                case EPoiPicto.ANRU:
+                    // This differs from the ANRU path in EModeToPictoConverter; the two converters
+                    // do not share path data.
+                    geometry = Geometry.Parse("M4.44000005722046,2.94200017041362L3.17899990081787,6.56999995297588 5.65899991989136,6.56999995297588z M21.9249992370605,1.73800017422832L21.9249992370605,4.37099959439433 23.7600002288818,4.37099959439433C24.6140003204346,4.37099959439433 25.1749992370605,3.82499982899822 25.1749992370605,3.05399968213237 25.1749992370605,2.28399970120586 24.6140003204346,1.73799981660045 23.7600002288818,1.73800017422832z M19.9790000915527,0.000999615237333273L23.8859996795654,0.000999615237333273C25.9169998168945,0.00099978136199752 27.1219997406006,1.38799979275859 27.1219997406006,3.05399968213237 27.1219997406006,4.45499970502055 26.2679996490479,5.32399966305888 25.3010005950928,5.67399956769145L27.5289993286133,9.97399975842632 25.2730007171631,9.97399975842632 23.326000213623,5.99599959439433 21.9249992370605,5.99599959439433 21.9249992370605,9.97399975842632 19.9790000915527,9.97399975842632z M28.9799995422363,0L30.9270000457764,0 30.9270000457764,6.4859993655125C30.9270000457764,7.63500001019634 31.5990009307861,8.32099988049663 32.6500015258789,8.32099988049663 33.701000213623,8.32099988049663 34.3860015869141,7.63500001019634 34.3860015869141,6.4859993655125L34.3860015869141,0 36.3199996948242,0 36.3199996948242,6.55600049084819C36.3199996948242,8.67099930829204 34.6949996948242,10.0579993922154 32.6500015258789,10.0579993922154 30.6049995422363,10.0579993922154 28.9799995422363,8.67099930829204 28.9799995422363,6.55600049084819z M10.0249996185303,0L11.7609996795654,0 15.7110004425049,6.10799958295024 15.7110004425049,0 17.6580009460449,0 17.6580009460449,9.97399975842632 15.9209995269775,9.97399975842632 11.9709997177124,3.8529997069279 11.9709997177124,9.97399975842632 10.0249996185303,9.97399975842632z M3.62800025939941,0L5.15399980545044,0 8.79599952697754,9.97399975842632 6.7649998664856,9.97399975842632 6.17600059509277,8.20899941510356 2.63199973106384,8.20899941510356 2.03099942207336,9.97399975842632 0,9.97399975842632z");
+                    break;
+                case EPoiPicto.OIN:
+                    // There is no F prefix, so EvenOdd applies and any area where one subpath lies
+                    // inside another is left unfilled. The OIN path in EModeToPictoConverter uses
+                    // F1 instead.
+                    geometry = Geometry.Parse("M3.68506980608799,1.73800030298449C3.15306997965672,1.7380001837752 2.70406985949376,1.94800010271288 2.42406988810399,2.27000012941576 2.0450699396024,2.69000020570971 1.94806981753209,3.15200009889818 1.94806981753209,5.07100024767138 1.94806981753209,6.98999991960741 2.0450699396024,7.4530002171538 2.42406988810399,7.87300029344775 2.70406985949376,8.19499984331347 3.15306997965672,8.40499988146044 3.68506980608799,8.40499988146044 4.21706987093785,8.40499988146044 4.65106988619664,8.19499984331347 4.93107009600499,7.87300029344775 5.31006980608799,7.4530002171538 5.42106986712315,6.98999991960741 5.42106986712315,5.07100024767138 5.42106986712315,3.15200009889818 5.31006980608799,2.69000020570971 4.93107009600499,2.27000012941576 4.65106988619664,1.94800010271288 4.21706987093785,1.7380001837752 3.68506980608799,1.73800030298449z M13.6240694589505,0.0840002665660506L15.3600695199857,0.0840002665660506 19.3100693292508,6.19200006075121 19.3100693292508,0.0840002665660506 21.2570698327909,0.0840002665660506 21.2570698327909,10.0579997593901 19.5200703210721,10.0579997593901 15.5700695581327,3.93700018472887 15.5700695581327,10.0579997593901 13.6240694589505,10.0579997593901z M9.35306955050328,0.0840002665660506L11.2990696496854,0.0840002665660506 11.2990696496854,10.0579997593901 9.35306955050328,10.0579997593901z M3.68506980608799,0C4.82007003496983,1.48489249340855E-07 5.67306972216466,0.39300015516497 6.3740699357877,1.09300032205797 7.38206983279088,2.1020001465819 7.36906982134678,3.34900012560107 7.36906982134678,5.07100024767138 7.36906982134678,6.79400029726244 7.38206983279088,8.04100051470019 6.3740699357877,9.0489999348662 5.67306972216466,9.75000014848925 4.82007003496983,10.1420003468535 3.68506980608799,10.1420003468535 2.55006981562474,10.1420003468535 1.68206990431645,9.75000014848925 0.981069929111982,9.0489999348662 -0.0269301373919006,8.04100051470019 6.98633084539324E-05,6.79400029726244 6.97980673720622E-05,5.07100024767138 6.98633084539324E-05,3.34900012560107 -0.0269301373919006,2.1020001465819 0.981069929111982,1.09300032205797 1.68206990431645,0.39300015516497 2.55006981562474,1.48489249340855E-07 3.68506980608799,0z");
+                    break;
+                case EPoiPicto.NetworkInfo:
+                    // F1 selects Nonzero filling. Removing it switches to EvenOdd, which can open
+                    // holes where subpaths overlap.
+                    geometry = Geometry.Parse("F1M7.628,14.617C7.006,16.856 5.267,18.416 3.396,18.41 2.985,18.408 1.728,18.404 0.872,17.209 0.567,16.779 0.165,15.698 0.607,14.373 0.978,13.254 2.164,9.846 2.252,9.595 2.358,9.234 2.392,9.025 2.404,8.908 2.395,8.906 2.384,8.905 2.37,8.905 2.264,8.918 1.888,8.977 1.608,9.021 0.921,9.128 0.767,9.151 0.687,9.156L0,9.187 0.251,7.052 5.167,6.104 6.548,6.108 4.072,14.538C4.035,14.699 4.138,15.093 4.235,15.147 4.243,15.146 4.252,15.144 4.257,15.144 4.931,15.044 5.612,14.337 6.023,13.71L6.371,13.181 7.734,14.239z M3.698,0.629C4.115,0.208 4.628,-0.004 5.227,0 5.829,0 6.345,0.215 6.761,0.637 7.174,1.059 7.38,1.573 7.38,2.166 7.377,2.762 7.163,3.275 6.744,3.693 6.322,4.112 5.805,4.323 5.212,4.322 4.622,4.319 4.111,4.103 3.695,3.683 3.276,3.262 3.065,2.747 3.068,2.153 3.071,1.558 3.282,1.045 3.698,0.629");
+                    break;
+                case EPoiPicto.NetworkMobilité:
+                    geometry = Geometry.Parse(@"M8,10.4H2v-6h6V10.4z M16,10.4h-6v-6h6V10.4z M5.1,16.5c0,0.6-0.4,1-1,1s-1-0.4-1-1c0-0.6,0.4-1,1-1
+	S5.1,15.9,5.1,16.5z M16.1,16.5c0,0.6-0.4,1-1,1c-0.6,0-1-0.4-1-1c0-0.6,0.4-1,1-1C15.6,15.5,16.1,15.9,16.1,16.5z M18,4.1
+	C18,2.1,13.6,0,8.9,0S0,2.1,0,4.1v14.2h2v2h2v-2h10v2h2v-2h2V4.1z");
+                    break;
+            }
+            return geometry;
+        }
+
+        /// <summary>
+        /// One-way only; ConvertBack returns the value as is.
+        /// </summary>
+        public object ConvertBack(object value, Type targetType, object parameter, System.Globalization.CultureInfo culture)
+        {
+            return value;
+        }
+
+
+        #endregion
+
+
+    }
+}

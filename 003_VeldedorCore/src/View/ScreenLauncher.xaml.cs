@@ -1,0 +1,39 @@
+#region
+
+using System.Windows;
+using Veldedor.Core.ViewModel;
+
+#endregion
+
+namespace Veldedor.Core.View
+{
+    /// <summary>
+    /// Interaction logic for ScreenLauncher.xaml
+    /// </summary>
+    public partial class ScreenLauncher : Window
+    {
+        /// <summary>
+        /// Throws InvalidCastException if DataContext has been set to another type.
+        /// </summary>
+        public ScreenLauncherViewModel ViewModel
+        {
+            get { return (ScreenLauncherViewModel) DataContext; }
+            set { DataContext = value; }
+        }
+
+        public ScreenLauncher(string version)
+        {
+            InitializeComponent();
+            DataContext = new ScreenLauncherViewModel(version);
+        }
+
+        /// <summary>
+        /// Starts the update check; call it after OnUpdateEnded has been set on the view model,
+        /// since the checks use it.
+        /// </summary>
+        public void Init()
+        {
+            ViewModel.Init();
+        }
+    }
+}

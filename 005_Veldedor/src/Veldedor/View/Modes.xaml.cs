@@ -1,0 +1,30 @@
+using System.Windows.Controls;
+using Veldedor.Core.View;
+using Veldedor.Core.ViewModel;
+using Veldedor.ViewModel;
+
+namespace Veldedor.View
+{
+    /// <summary>
+    /// Interaction logic for Modes.xaml
+    /// </summary>
+    public partial class Modes : UserControl
+    {
+        /// <summary>
+        /// Typed view over DataContext; returns null if another type is assigned.
+        /// </summary>
+        public ModesViewModel ViewModel
+        {
+            get { return DataContext as ModesViewModel; }
+            set { DataContext = value; }
+        }
+
+        public Modes()
+        {
+            InitializeComponent();
+            // Each Modes control creates its own view model rather than inheriting one through
+            // DataContext.
+            this.ViewModel = new ModesViewModel();
+        }
+    }
+}

@@ -1,0 +1,18 @@
+namespace Veldedor.Model
+{
+	#region EProjectAreaSTate
+    /// <summary>
+    /// State of the map.
+    /// </summary>
+	public enum EProjectAreaState
+	{
+		/// <summary>
+		/// Minimized is the zero value and so the state of an unset field.
+		/// </summary>
+		Minimized,
+		Open,
+		Filtered
+	}
+
+	#endregion EProjectAreaSTate
+}

@@ -1,0 +1,49 @@
+using Veldedor.ViewModel.UiElements;
+using System;
+using System.Windows;
+using System.Windows.Controls;
+using Veldedor.Core.Model;
+
+namespace Veldedor.View.Poi
+{
+    public partial class Poi : UserControl, IDisposable
+    {
+        public PoiViewModel ViewModel
+        {
+            get { return (PoiViewModel)this.DataContext; }
+            set { this.DataContext = value; }
+        }
+
+        public Poi()
+        {
+            this.InitializeComponent();
+            // Unloading disposes the control, so a reloaded Poi no longer has its view model.
+            this.Unloaded += new RoutedEventHandler(OnUnloaded);
+        }
+
+        void OnUnloaded(object sender, RoutedEventArgs e)
+        {
+            Dispose();
+        }
+
+        public void Dispose()
+        {
+            this.Unloaded -= new RoutedEventHandler(OnUnloaded);
+            // Queued on the dispatcher because the finalizer runs off the UI thread and these
+            // members belong to it.
+            this.Dispatcher.InvokeAsync(() =>
+            {
+                ViewModel = null;
+                DataContext = null;
+                PoiPicto.Data = null;
+                PoiShape.Fill = null;
+            });
+            
+        }
+
+        ~Poi()
+        {
+            Dispose();
+        }
+    }
+}

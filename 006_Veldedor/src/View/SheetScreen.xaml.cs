@@ -1,0 +1,165 @@
+using System;
+using System.Windows;
+using System.Windows.Media.Animation;
+using System.Windows.Threading;
+using Veldedor.Model.Event;
+using Veldedor.ViewModel;
+
+namespace Veldedor.View
+{
+    public partial class SheetScreen : IDisposable
+    {
+        /// <summary>
+        /// Replaced by a new storyboard on every selector change.
+        /// </summary>
+        public Storyboard Sb;
+
+        public SheetScreenViewModel ViewModel
+        {
+            get { return DataContext as SheetScreenViewModel; }
+            set { DataContext = value; }
+        }
+
+        public SheetScreen()
+        {
+            InitializeComponent();
+
+            Loaded += OnLoaded;
+            Unloaded += OnUnloaded;
+        }
+
+        private void OnUnloaded(object sender, RoutedEventArgs e)
+        {
+            Dispose();
+        }
+
+        private void OnLoaded(object sender, RoutedEventArgs e)
+        {
+            // Unsubscribes at once, so the initialisation and the IndexChanged subscription happen
+            // only on the first load.
+            Loaded -= OnLoaded;
+
+            // Animation init
+            Dispatcher.BeginInvoke(DispatcherPriority.Render, new System.Action(() =>
+            {
+                ViewModel.ButtonState = ViewModel.ButtonState;
+                Image1.Offset = Image1.Offset;
+                ViewModel.SelectorViewModel.IndexChanged += OnIndexChanged;
+            }));
+        }
+
+        public void OnInfoScroll(double verticalOffset)
+        {
+            // Subtracting the delta makes the content follow the finger. WPF clamps the offset to
+            // the scrollable range.
+            ItemsControl.ScrollToVerticalOffset(ItemsControl.VerticalOffset - verticalOffset);
+        }
+
+        /// <summary>
+        /// Function executed when selector indexhanged
+        /// </summary>
+        public void OnIndexChanged(object sender, EventArgs eventArgs)
+        {
+            // Selector changes that arrive during the 0.8 s transition are dropped, and GoToIndex
+            // is not called for them.
+            if (ViewModel == null || ViewModel.Animating) return;
+
+            var args = eventArgs as SelectionEventArgs;
+            if (args == null) return;
+            
+            // Offset is the number of steps. Example: Positif false with Offset 2 animates
+            // Image1.Offset from its current value to that value − 2.
+            StartTranslation(args.Positif, args.Offset);
+            ViewModel.GoToIndex(args.SelectionIndex);
+        }
+        private void StartTranslation(bool positif, int selectionIndex)
+        {
+            ViewModel.Animating = true;
+            var coeff = positif ? 1 : -1;
+            coeff *= selectionIndex;
+
+            // HoldEnd keeps the animated value in place. The next transition reads that held
+            // value, so successive steps add up.
+            var animationBetterIndex = new DoubleAnimation(Image1.Offset, Image1.Offset + coeff, TimeSpan.FromSeconds(0.8),
+                FillBehavior.HoldEnd) { BeginTime = TimeSpan.FromSeconds(0) };
+            // The title and info button dim during 0–0.2 s and return during 0.6–0.8 s, ending
+            // with the carousel move.
+            var animationOut1 = new DoubleAnimation(TextBlock.Opacity, 0.1, TimeSpan.FromSeconds(0.2),
+                FillBehavior.HoldEnd) { BeginTime = TimeSpan.FromSeconds(0) }; // 1st title opacity anim
+            var animationIn1 = new DoubleAnimation(0.1, 1, TimeSpan.FromSeconds(0.2), FillBehavior.HoldEnd)
+            { BeginTime = TimeSpan.FromSeconds(0.6) };  // 2nd title opacity anim
+
+            var animationOutText2 = new DoubleAnimation(TextBlock.Opacity, 0.1, TimeSpan.FromSeconds(0.2),
+                FillBehavior.HoldEnd) { BeginTime = TimeSpan.FromSeconds(0) };
+            var animationInText2 = new DoubleAnimation(0.1, 1, TimeSpan.FromSeconds(0.2), FillBehavior.HoldEnd)
+            { BeginTime = TimeSpan.FromSeconds(0.6) };
+
+            Sb = new Storyboard();
+
+            Storyboard.SetTarget(animationBetterIndex, Image1);
+            Storyboard.SetTarget(animationOut1, TextBlock);
+            Storyboard.SetTarget(animationIn1, TextBlock);
+
+            Storyboard.SetTarget(animationOutText2, InfoBtn);
+            Storyboard.SetTarget(animationInText2, InfoBtn);
+
+            Storyboard.SetTargetProperty(animationBetterIndex, new PropertyPath("(Offset)"));
+            Storyboard.SetTargetProperty(animationOut1, new PropertyPath("(Opacity)"));
+            Storyboard.SetTargetProperty(animationIn1, new PropertyPath("(Opacity)"));
+
+            Storyboard.SetTargetProperty(animationOutText2, new PropertyPath("(Opacity)"));
+            Storyboard.SetTargetProperty(animationInText2, new PropertyPath("(Opacity)"));
+
+            Sb.Children.Add(animationBetterIndex);
+            Sb.Children.Add(animationOut1);
+            Sb.Children.Add(animationIn1);
+
+            Sb.Children.Add(animationOutText2);
+            Sb.Children.Add(animationInText2);
+
+            // Animating is cleared only here, so if the storyboard never completes, later selector
+            // changes stay ignored.
+            Sb.Completed += (a, b) =>
+            {
+                if (ViewModel != null)
+                {
+                    ViewModel.Animating = false;
+                }
+            };
+            Sb.Begin();
+        }
+
+        public void Dispose()
+        {
+            // Off the UI thread, as when called from the finalizer, the selector is neither
+            // unhooked nor stopped.
+            if (Dispatcher.CheckAccess())
+            {
+                Dispatcher.Invoke(() =>
+                {
+                    if (ViewModel != null)
+                    {
+                        ViewModel.SelectorViewModel.IndexChanged -= OnIndexChanged;
+                        ViewModel.StopSelector();
+                    }
+                    ViewModel = null;
+                });
+            }
+            if (Sb != null)
+            {
+                Sb.Children.Clear();
+            }
+            Sb = null; 
+            if (PoiList != null)
+            {
+                PoiList.ItemsSource = null;
+            }
+            PoiList = null;
+        }
+
+        ~SheetScreen()
+        {
+            Dispose();
+        }
+    }
+}

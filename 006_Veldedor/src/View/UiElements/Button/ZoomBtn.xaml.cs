@@ -1,0 +1,21 @@
+using System.Windows;
+using System.Windows.Controls;
+using System.Windows.Media.Animation;
+using Veldedor.Core.Events;
+using Veldedor.Core.Model.Events;
+using Veldedor.Models.Services;
+
+namespace Veldedor.View.UiElements.Button
+{
+    /// <summary>
+    /// Logique d'interaction pour ZoomBtn.xaml
+    /// </summary>
+    public partial class ZoomBtn : UserControl
+    {
+        public ZoomBtn()
+        {
+            // Loads both layouts; zoom and back states share one visual state group.
+            this.InitializeComponent();
+        }
+    }
+}
