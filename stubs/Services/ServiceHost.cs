@@ -1,0 +1,90 @@
+// Stand-in for the update web service and the licence server: one small HTTP server on this machine.
+// Started with `dotnet run --project stubs/Services -- <port> <data folder>`; tests start it in-process.
+using System;
+using System.IO;
+using System.Net;
+using System.Text;
+using System.Threading;
+
+namespace Services
+{
+    public sealed class ServiceHost : IDisposable
+    {
+        private readonly HttpListener _listener = new HttpListener();
+        private readonly Thread _thread;
+
+        public ServiceHost(int port, string dataFolder)
+        {
+            Port = port;
+            DataFolder = dataFolder;
+            _listener.Prefixes.Add("http://127.0.0.1:" + port + "/");
+            _listener.Start();
+            _thread = new Thread(Loop) { IsBackground = true };
+            _thread.Start();
+        }
+
+        public int Port { get; }
+        public string DataFolder { get; }
+        public string BaseUrl => "http://127.0.0.1:" + Port + "/";
+
+        public static void Main(string[] args)
+        {
+            using (var host = new ServiceHost(int.Parse(args[0]), args.Length > 1 ? args[1] : "."))
+            {
+                Console.WriteLine("Services on " + host.BaseUrl);
+                Thread.Sleep(Timeout.Infinite);
+            }
+        }
+
+        private void Loop()
+        {
+            while (_listener.IsListening)
+            {
+                HttpListenerContext context;
+                try { context = _listener.GetContext(); }
+                catch (Exception) { return; }
+                ThreadPool.QueueUserWorkItem(_ => Handle(context));
+            }
+        }
+
+        private void Handle(HttpListenerContext context)
+        {
+            try
+            {
+                var path = context.Request.Url.AbsolutePath.Trim('/');
+                if (!LicenceService.TryHandle(this, context, path) && !UpdateService.TryHandle(this, context, path))
+                    Write(context, 404, "text/plain", "not found");
+            }
+            catch (Exception e)
+            {
+                Write(context, 500, "text/plain", e.Message);
+            }
+        }
+
+        public static string ReadBody(HttpListenerRequest request)
+        {
+            using (var reader = new StreamReader(request.InputStream, request.ContentEncoding ?? Encoding.UTF8))
+                return reader.ReadToEnd();
+        }
+
+        public static void Write(HttpListenerContext context, int status, string contentType, string body)
+        {
+            Write(context, status, contentType, Encoding.UTF8.GetBytes(body));
+        }
+
+        public static void Write(HttpListenerContext context, int status, string contentType, byte[] body)
+        {
+            context.Response.StatusCode = status;
+            context.Response.ContentType = contentType;
+            context.Response.ContentLength64 = body.Length;
+            context.Response.OutputStream.Write(body, 0, body.Length);
+            context.Response.Close();
+        }
+
+        public void Dispose()
+        {
+            _listener.Stop();
+            _listener.Close();
+        }
+    }
+}
