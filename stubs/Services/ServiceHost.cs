@@ -52,7 +52,9 @@ namespace Services
             try
             {
                 var path = context.Request.Url.AbsolutePath.Trim('/');
-                if (!LicenceService.TryHandle(this, context, path) && !UpdateService.TryHandle(this, context, path))
+                if (path == "test")
+                    Write(context, 200, "application/json", "{\"value\":\"" + WebUtility.UrlDecode(ReadForm(context.Request, "value")) + "\"}");
+                else if (!LicenceService.TryHandle(this, context, path) && !UpdateService.TryHandle(this, context, path))
                     Write(context, 404, "text/plain", "not found");
             }
             catch (Exception e)
@@ -65,6 +67,18 @@ namespace Services
         {
             using (var reader = new StreamReader(request.InputStream, request.ContentEncoding ?? Encoding.UTF8))
                 return reader.ReadToEnd();
+        }
+
+        /// <summary>The raw value of one field of a form-encoded body (or query string).</summary>
+        public static string ReadForm(HttpListenerRequest request, string name)
+        {
+            var pairs = (request.HttpMethod == "GET" ? request.Url.Query.TrimStart('?') : ReadBody(request)).Split('&');
+            foreach (var pair in pairs)
+            {
+                var parts = pair.Split(new[] { '=' }, 2);
+                if (parts[0] == name) return parts.Length > 1 ? parts[1].Replace('+', ' ') : "";
+            }
+            return null;
         }
 
         public static void Write(HttpListenerContext context, int status, string contentType, string body)
