@@ -2,6 +2,7 @@ namespace Bellabex.LicenseCheck
 {
     using System;
     using System.Collections.Generic;
+    using System.Configuration;
     using System.Net;
     using Newtonsoft.Json.Linq;
     using RestSharp;
@@ -13,9 +14,9 @@ namespace Bellabex.LicenseCheck
     public static class LicenseManager
     {
         /// <summary>
-        ///     Le RestClient
+        ///     Le RestClient (le réglage LicenceServiceUrl remplace WebServiceUrl quand il est défini)
         /// </summary>
-        private static readonly RestClient RestClient = new RestClient(WebServiceUrl);
+        private static readonly RestClient RestClient = new RestClient(ConfigurationManager.AppSettings["LicenceServiceUrl"] ?? WebServiceUrl);
 
         /// <summary>
         ///     L'url du web service destiné au traitement du contrôle des achats et licences
