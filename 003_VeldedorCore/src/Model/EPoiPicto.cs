@@ -13,6 +13,9 @@ namespace Veldedor.Core.Model
         ANRU,
         OIN,
         NetworkInfo,
-        NetworkMobilité
+        NetworkMobilité,
+        Transports,
+        Connexion,
+        MQV
     }
 }

@@ -145,4 +145,13 @@ using System;
 
   [AttributeUsage(AttributeTargets.Property | AttributeTargets.Parameter)]
   public sealed class AspMvcActionSelectorAttribute : Attribute { }
+
+  [AttributeUsage(AttributeTargets.Method)]
+  public sealed class NotifyPropertyChangedInvocatorAttribute : Attribute { }
+
+  [AttributeUsage(AttributeTargets.Method | AttributeTargets.Parameter | AttributeTargets.Property | AttributeTargets.Delegate | AttributeTargets.Field)]
+  public sealed class NotNullAttribute : Attribute { }
+
+  [AttributeUsage(AttributeTargets.Parameter)]
+  public class PathReferenceAttribute : Attribute { }
 }

@@ -2,7 +2,6 @@ using System.ComponentModel;
 using System.Runtime.CompilerServices;
 using System.Windows.Input;
 using Veldedor.Model;
-using Veldedor.Models.Services;
 using Veldedor.Properties;
 
 namespace Veldedor.ViewModel

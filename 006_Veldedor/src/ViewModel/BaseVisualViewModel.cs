@@ -1,7 +1,6 @@
 using System.Windows;
 using Veldedor.Core.Model;
 using Veldedor.Model;
-using Veldedor.Models.Services;
 using Veldedor.Modules.Model;
 
 namespace Veldedor.ViewModel

@@ -1,4 +1,3 @@
-using Veldedor.Models.Services;
 using Veldedor.Modules.Model;
 
 namespace Veldedor.ViewModel

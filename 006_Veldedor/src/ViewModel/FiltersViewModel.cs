@@ -56,10 +56,10 @@ namespace Veldedor.ViewModel
         /// Only Log's top-left and Equ's top-right corners are rounded (radius 5); Mob and Eco are
         /// square on all sides.
         /// </summary>
-        private FilterBtnViewModel _equBtn = new FilterBtnViewModel() { CornerRadius = new CornerRadius(0, 5, 0, 0), Text = "EQUIPEMENTS", Type = EPoiPicto.Equ };
-        private FilterBtnViewModel _logBtn = new FilterBtnViewModel() { CornerRadius = new CornerRadius(5, 0, 0, 0), Text = "LOGEMENTS", Type = EPoiPicto.Log };
-        private FilterBtnViewModel _mobBtn = new FilterBtnViewModel() { CornerRadius = new CornerRadius(0, 0, 0, 0), Text = "MOBILITE", Type = EPoiPicto.Mob };
-        private FilterBtnViewModel _ecoBtn = new FilterBtnViewModel() { CornerRadius = new CornerRadius(0, 0, 0, 0), Text = "ECONOMIE", Type = EPoiPicto.Eco };
+        private FilterBtnViewModel _equBtn = new FilterBtnViewModel() { CornerRadius = new CornerRadius(0, 5, 0, 0), Text = "EQUIPEMENTS", Type = EPoiPicto.Equipement };
+        private FilterBtnViewModel _logBtn = new FilterBtnViewModel() { CornerRadius = new CornerRadius(5, 0, 0, 0), Text = "LOGEMENTS", Type = EPoiPicto.Logement };
+        private FilterBtnViewModel _mobBtn = new FilterBtnViewModel() { CornerRadius = new CornerRadius(0, 0, 0, 0), Text = "MOBILITE", Type = EPoiPicto.Mobilité };
+        private FilterBtnViewModel _ecoBtn = new FilterBtnViewModel() { CornerRadius = new CornerRadius(0, 0, 0, 0), Text = "ECONOMIE", Type = EPoiPicto.Economie };
 
 
 

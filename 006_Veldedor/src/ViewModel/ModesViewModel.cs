@@ -70,12 +70,12 @@ namespace Veldedor.ViewModel {
 
 		private ModeBtnViewModel _trameBtn = new ModeBtnViewModel() {
 			Text = "TRAME VERTE & BLEUE",
-			Mode = EMode.TRAME_VERTE_BLEUE
+			Mode = EMode.TRAMEVB
 		};
 
 		private ModeBtnViewModel _planBtn = new ModeBtnViewModel() {
 			Text = "PLAN DU RESEAU",
-			Mode = EMode.PLAN_RESEAU
+			Mode = EMode.PLANRESEAU
 		};
 
 		#endregion

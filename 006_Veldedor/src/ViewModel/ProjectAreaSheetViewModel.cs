@@ -182,8 +182,8 @@ namespace Veldedor.ViewModel
         private PoiViewModel _infoBtnViewModel = new PoiViewModel
         {
             ButtonState = EButtonState.Pressed,
-            DataModel = new ProjectModel { PoiType = EPoiPicto.Equ },
-            PoiType = EPoiPicto.Equ
+            DataModel = new ProjectModel { PoiType = EPoiPicto.Equipement },
+            PoiType = EPoiPicto.Equipement
         };
 
         /// <summary>
@@ -287,7 +287,7 @@ namespace Veldedor.ViewModel
             // colour. A ButtonType not listed leaves the screen unchanged.
             switch (sheetBtnViewModel.ButtonType)
             {
-                case EPoiPicto.Eco:
+                case EPoiPicto.Economie:
                     if (Equals(CurrentScreen, EconomieScreen))
                     {
                         return;
@@ -296,7 +296,7 @@ namespace Veldedor.ViewModel
                         (SolidColorBrush)new BrushConverter().ConvertFrom("#876BC6"));
                     break;
 
-                case EPoiPicto.Equ:
+                case EPoiPicto.Equipement:
                     if (Equals(CurrentScreen, EquipementScreen))
                     {
                         return;
@@ -313,7 +313,7 @@ namespace Veldedor.ViewModel
                     ProcessInfoScreen(InfoScreen, AreaColor);
                     break;
 
-                case EPoiPicto.Log:
+                case EPoiPicto.Logement:
                     if (Equals(CurrentScreen, LogementScreen))
                     {
                         return;
@@ -322,7 +322,7 @@ namespace Veldedor.ViewModel
                         (SolidColorBrush)new BrushConverter().ConvertFrom("#A0AE00"));
                     break;
 
-                case EPoiPicto.Mob:
+                case EPoiPicto.Mobilité:
                     if (Equals(CurrentScreen, MobiliteScreen))
                     {
                         return;
@@ -331,7 +331,7 @@ namespace Veldedor.ViewModel
                         (SolidColorBrush)new BrushConverter().ConvertFrom("#F5B84F"));
                     break;
 
-                case EPoiPicto.Anru:
+                case EPoiPicto.ANRU:
                     if (Equals(CurrentScreen, AnruScreen))
                     {
                         return;
@@ -339,7 +339,7 @@ namespace Veldedor.ViewModel
                     ProcessInfoScreen(AnruScreen, (SolidColorBrush)new BrushConverter().ConvertFrom("#8a9fa4"));
                     break;
 
-                case EPoiPicto.Oin:
+                case EPoiPicto.OIN:
                     if (Equals(CurrentScreen, OinScreen))
                     {
                         return;

@@ -313,7 +313,7 @@ namespace Veldedor.ViewModel
             ProjectCollection[2].ProjectData.PoiType = EPoiPicto.Logement;
             ProjectCollection[2].ProjectPoi.ScreenPos = new Point(100, 120);
 
-            ProjectCollection[3].ProjectData.PoiType = EPoiPicto.Mobilite;
+            ProjectCollection[3].ProjectData.PoiType = EPoiPicto.Mobilité;
             ProjectCollection[3].ProjectPoi.ScreenPos = new Point(150, 200);
 
             ProjectCollection[4].ProjectData.PoiType = EPoiPicto.Economie;
@@ -325,7 +325,7 @@ namespace Veldedor.ViewModel
             ProjectCollection[6].ProjectData.PoiType = EPoiPicto.Economie;
             ProjectCollection[6].ProjectPoi.ScreenPos = new Point(320, 60);
 
-            ProjectCollection[7].ProjectData.PoiType = EPoiPicto.Mobilite;
+            ProjectCollection[7].ProjectData.PoiType = EPoiPicto.Mobilité;
             ProjectCollection[7].ProjectPoi.ScreenPos = new Point(310, 170);
 
             ProjectCollection[8].ProjectData.PoiType = EPoiPicto.Economie;
@@ -416,14 +416,14 @@ namespace Veldedor.ViewModel
 
             #region Mobilite
 
-            var mobilite = GetPoiOfType(EPoiPicto.Mobilite);
+            var mobilite = GetPoiOfType(EPoiPicto.Mobilité);
             if (mobilite.Count != 0)
             {
-                sheetTabViewModels.Add(new SheetTabViewModel { ButtonType = EPoiPicto.Mobilite });
+                sheetTabViewModels.Add(new SheetTabViewModel { ButtonType = EPoiPicto.Mobilité });
                 AssociatedSheet.MobiliteScreen = new SheetScreenViewModel
                 {
                     PoiCollection = mobilite,
-                    Type = EPoiPicto.Mobilite
+                    Type = EPoiPicto.Mobilité
                 };
 
                 AssociatedSheet.MobiliteScreen.Initialize();
@@ -472,7 +472,7 @@ namespace Veldedor.ViewModel
                 var description = repo.GetAnruDescription();
                 var uri = ImageManager.GetImagePath(repo.GetAnruImage());
 
-                sheetTabViewModels.Add(new SheetTabViewModel{ ButtonType = EPoiPicto.Anru});
+                sheetTabViewModels.Add(new SheetTabViewModel{ ButtonType = EPoiPicto.ANRU});
                 AssociatedSheet.AnruScreen = new InfoScreenViewModel
                 {
                     Info = description,
@@ -488,7 +488,7 @@ namespace Veldedor.ViewModel
                 var description = repo.GetOinDescription();
                 var uri = ImageManager.GetImagePath(repo.GetAnruImage());
 
-                sheetTabViewModels.Add(new SheetTabViewModel { ButtonType = EPoiPicto.Oin });
+                sheetTabViewModels.Add(new SheetTabViewModel { ButtonType = EPoiPicto.OIN });
                 AssociatedSheet.OinScreen = new InfoScreenViewModel
                 {
                     Info = description,
@@ -577,7 +577,7 @@ namespace Veldedor.ViewModel
             {
                 iter.ProjectPoi.Visible = iter.ProjectData.DateYear <= AssociatedDateSlider.CurrentDate;
 
-                if (!iter.ProjectPoi.Visible && iter.ProjectPoi.ButtonState == EButtonState.Open)
+                if (!iter.ProjectPoi.Visible && iter.ProjectPoi.ButtonState == EButtonState.Pressed)
                 {
                     iter.Close();
                 }
@@ -604,18 +604,18 @@ namespace Veldedor.ViewModel
         
 
         /// <summary>
-        /// Closes any open projects first, then returns the area to Close when filtered out or
+        /// Closes any open projects first, then returns the area to Filtered when filtered out or
         /// Minimized otherwise, and moves it 250 units right and down from its initial point.
         /// </summary>
         public void Reset()
         {
             foreach (var item in ProjectCollection)
             {
-                if (item.ProjectPoi.ButtonState == EButtonState.Open)
+                if (item.ProjectPoi.ButtonState == EButtonState.Pressed)
                     item.Close();
             }
 
-            ProjectAreaState = Filtered ? EProjectAreaState.Close : EProjectAreaState.Minimized;
+            ProjectAreaState = Filtered ? EProjectAreaState.Filtered : EProjectAreaState.Minimized;
             AssociatedSheet.Reset();
             ScreenPos.CurrentPoint = new Point(
                 ScreenPos.InitPoint.X + 250, ScreenPos.InitPoint.Y + 250);

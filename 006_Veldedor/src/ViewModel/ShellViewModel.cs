@@ -693,13 +693,13 @@ namespace Veldedor.ViewModel
 
             AnruInfoViewModel = new InfoAnruOinViewModel
                                 {
-                                    Mode = EMode.Anru,
+                                    Mode = EMode.ANRU,
                                     Text =
                                             "Le portage des dossiers présentés devant l’Agence nationale de rénovation urbaine a été confié aux mairies. C’est donc la ville qui assure la cohérence et la coordination pour l’ensemble du dossier Anru, en lien étroit avec ses partenaires nationaux et locaux et avec son plan local de l’urbanisme voté en mai 2006 et son plan local de l’habitat.L’ANRU mène également des actions en faveur de l’insertion par l’emploi. L’ANRU agit pour le développement des internats de la réussite et de la culture scientifique, technique et industrielle au titre du Programme d’Investissement d’Avenir.",
                                 };
             OinInfoViewModel = new InfoAnruOinViewModel
                                {
-                                   Mode = EMode.Oin,
+                                   Mode = EMode.OIN,
                                    Text = "Ici c'est le text OIN Le portage des dossiers présentés devant l’Agence nationale de rénovation urbaine a été confié aux mairies. C’est donc la ville qui assure la cohérence et la coordination pour l’ensemble du dossier Anru, en lien étroit avec ses partenaires nationaux et locaux et avec son plan local de l’urbanisme voté en mai 2006 et son plan local de l’habitat.L’ANRU mène également des actions en faveur de l’insertion par l’emploi. L’ANRU agit pour le développement des internats de la réussite et de la culture scientifique, technique et industrielle au titre du Programme d’Investissement d’Avenir.",
                                };
         }
@@ -716,9 +716,9 @@ namespace Veldedor.ViewModel
             string anruDescription = projectZoneRepositories.GetAnruDescription();
             string oinDescription = projectZoneRepositories.GetOinDescription();
 
-            AnruInfoViewModel = new InfoAnruOinViewModel{ Mode = EMode.Anru};
+            AnruInfoViewModel = new InfoAnruOinViewModel{ Mode = EMode.ANRU};
             AnruInfoViewModel.Text = anruDescription;
-            OinInfoViewModel = new InfoAnruOinViewModel { Mode = EMode.Oin };
+            OinInfoViewModel = new InfoAnruOinViewModel { Mode = EMode.OIN };
             OinInfoViewModel.Text = oinDescription;
 
             // A zone's Id is its position in ProjectAreaCollection. OnAreaOpen indexes the
@@ -1054,11 +1054,11 @@ namespace Veldedor.ViewModel
                 if (NetworkVisible)
                 {
                     // While the network map is shown, every zone is marked filtered, and zones
-                    // still in the Default state are reset.
+                    // still in the Minimized state are reset.
                     foreach (ProjectAreaViewModel projectAreaViewModel in ProjectAreaCollection)
                     {
                         projectAreaViewModel.Filtered = true;
-                        if (projectAreaViewModel.ProjectAreaState == EProjectAreaState.Default)
+                        if (projectAreaViewModel.ProjectAreaState == EProjectAreaState.Minimized)
                         {
                             projectAreaViewModel.Reset();
                         }

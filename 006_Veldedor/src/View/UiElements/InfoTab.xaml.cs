@@ -3,7 +3,6 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media;
 using System.Windows.Threading;
-using Veldedor.Model.UiElements;
 using Veldedor.ViewModel.UiElements;
 
 namespace Veldedor.View.UiElements

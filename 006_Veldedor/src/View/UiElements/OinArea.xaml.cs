@@ -1,9 +1,6 @@
 using System.Windows;
 using System.Windows.Automation.Peers;
 using System.Windows.Controls;
-using LoopPanel.UIBehaviors;
-using LoopPanel.UIBehaviors.TabBehavior;
-using LoopPanel.ViewModels;
 
 namespace Veldedor.View.UiElements
 {

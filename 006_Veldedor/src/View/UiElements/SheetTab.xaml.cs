@@ -2,7 +2,6 @@ using System;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Threading;
-using Veldedor.Model.UiElements;
 using Veldedor.ViewModel.UiElements;
 
 namespace Veldedor.View.UiElements

@@ -2,7 +2,6 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media.Animation;
 using Veldedor.Core.Helpers;
-using Veldedor.Core.Loading;
 using Veldedor.Model;
 
 namespace Veldedor.View.UiElements.Button

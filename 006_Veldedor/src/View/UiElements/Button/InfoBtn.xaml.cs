@@ -1,7 +1,6 @@
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media.Animation;
-using Veldedor.Core.Loading;
 using Veldedor.ViewModel.UiElements;
 
 namespace Veldedor.View.UiElements.Button

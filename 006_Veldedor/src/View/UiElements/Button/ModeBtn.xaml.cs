@@ -1,11 +1,7 @@
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media.Animation;
-using Veldedor.Core.Events;
 using Veldedor.Core.Model;
-using Veldedor.Core.Model.Events;
-using Veldedor.Data.Managers;
-using Veldedor.Models.Services;
 
 namespace Veldedor.View.UiElements.Button
 {

@@ -3,7 +3,6 @@ using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media.Animation;
 using System.Windows.Threading;
-using Veldedor.Core.Model.Events;
 using Veldedor.ViewModel.UiElements.Button;
 
 namespace Veldedor.View.UiElements.Button

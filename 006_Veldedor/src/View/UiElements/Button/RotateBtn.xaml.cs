@@ -1,9 +1,6 @@
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media.Animation;
-using Veldedor.Core.Events;
-using Veldedor.Core.Model.Events;
-using Veldedor.Models.Services;
 
 namespace Veldedor.View.UiElements.Button
 {
