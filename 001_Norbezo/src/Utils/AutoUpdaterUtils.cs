@@ -134,12 +134,12 @@ namespace Norbezo.Utils
         {
             Console.WriteLine("rootAppDirectory + version");
             // Squirrel installs each version under "app-<version>" inside the root directory.
-            Console.WriteLine(rootAppDirectory + "\\app-" + version);
+            Console.WriteLine(Path.Combine(rootAppDirectory, "app-" + version));
             Console.WriteLine(packageId);
 
             // Picks the first .exe in that version folder whose name contains packageId. If none
             // exists, exe is null and the shortcuts get a null target.
-            var exe = Directory.GetFiles(rootAppDirectory + "\\app-" + version)
+            var exe = Directory.GetFiles(Path.Combine(rootAppDirectory, "app-" + version))
                     .FirstOrDefault(f => Path.GetExtension(f) == ".exe" && Path.GetFileName(f).Contains(packageId));
 
             Console.WriteLine("exe");
@@ -147,7 +147,7 @@ namespace Norbezo.Utils
             var shortCutTarget = exe;
 
             CreateShortCut(
-                rootAppDirectory + "\\" + packageId + ".lnk",
+                Path.Combine(rootAppDirectory, packageId + ".lnk"),
                 shortCutTarget);
 
             if (additionnalShortcut.HasFlag(ShortcutLocation.Desktop))

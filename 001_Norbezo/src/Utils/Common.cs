@@ -1,4 +1,5 @@
 using System;
+using System.Configuration;
 using System.Net;
 using System.Net.NetworkInformation;
 using RestSharp;
@@ -14,8 +15,8 @@ namespace Norbezo.Utils
                 return false;
             }
 
-            // Google DNS
-            string googleDns = "8.8.8.8";
+            // Réglage PingHost, Google DNS par défaut
+            string googleDns = ConfigurationManager.AppSettings["PingHost"] ?? "8.8.8.8";
 
             Ping myPing = new Ping();
             try
@@ -41,7 +42,7 @@ namespace Norbezo.Utils
         /// </summary>
         public static bool CheckInternetConnection(int timeout = 10)
         {
-            var client = new RestClient(@"http://licences.example/api");
+            var client = new RestClient(ConfigurationManager.AppSettings["ConnectionTestUrl"] ?? @"http://licences.example/api");
             var request = new RestRequest { Resource = "test" };
             Console.WriteLine("timeout " + timeout.ToString());
             request.Timeout = timeout * 1000;

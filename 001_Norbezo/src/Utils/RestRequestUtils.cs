@@ -26,16 +26,16 @@ namespace Norbezo.Utils
         {
             var taskCompletionSource = new TaskCompletionSource<T>();
 
-            // The callback runs on RestSharp's thread. An exception thrown here never reaches the
-            // returned task, which then never completes on error.
+            // The callback runs on RestSharp's thread, so a transport error is handed to the returned
+            // task instead of being thrown there.
             client.ExecuteAsync<T>(request, response =>
             {
                 if (response.ErrorException != null)
-                    throw new System.ApplicationException(
+                    taskCompletionSource.SetException(new System.ApplicationException(
                         "Error retrieving response.  Check inner details for more info.",
-                        response.ErrorException);
-
-                taskCompletionSource.SetResult(response.Data);
+                        response.ErrorException));
+                else
+                    taskCompletionSource.SetResult(response.Data);
             });
 
             return taskCompletionSource.Task;
