@@ -61,12 +61,13 @@ namespace Veldedor
             {
                 var xPercent = projectArea.ScreenPosOrigin.X / 1920;
                 var yPercent = projectArea.ScreenPosOrigin.Y / 1080;
+                var offset = projectArea.ScreenPos.CurrentPoint - projectArea.ScreenPos.InitPoint;
                 projectArea.ScreenPos.InitPoint = new Point(xPercent * actualWidth - (actualWidth - 1920) / 2, yPercent * actualHeight - (actualHeight - 1080) / 2);
                 System.Console.WriteLine("projectArea x " + (projectArea.ScreenPos.CurrentPoint.X - projectArea.ScreenPos.InitPoint.X));
                 System.Console.WriteLine("projectArea y " + (projectArea.ScreenPos.CurrentPoint.Y - projectArea.ScreenPos.InitPoint.Y));
-                // Keeps the existing offset from the initial point, so a moved marker shifts with
-                // its new initial point.
-                projectArea.ScreenPos.CurrentPoint = new Point(projectArea.ScreenPos.InitPoint.X + (projectArea.ScreenPos.CurrentPoint.X - projectArea.ScreenPos.InitPoint.X), projectArea.ScreenPos.InitPoint.Y + (projectArea.ScreenPos.CurrentPoint.Y - projectArea.ScreenPos.InitPoint.Y));
+                // Keeps the offset from the old initial point, so a moved marker shifts with its
+                // new initial point.
+                projectArea.ScreenPos.CurrentPoint = new Point(projectArea.ScreenPos.InitPoint.X + offset.X, projectArea.ScreenPos.InitPoint.Y + offset.Y);
             }
             foreach (var freePoi in ViewModel.FreePoi)
             {

@@ -176,8 +176,8 @@ namespace Veldedor.ViewModel
         { ButtonType = EPoiPicto.Info };
 
         /// <summary>
-        /// The info button view model starts Pressed; Reset returns it to Pressed and
-        /// OnStateButtonTouch sets it to Default.
+        /// The info button view model starts Pressed (sheet expanded); Reset returns it to Pressed and
+        /// OnStateButtonTouch toggles it between Pressed and Default (sheet minimized).
         /// </summary>
         private PoiViewModel _infoBtnViewModel = new PoiViewModel
         {
@@ -198,7 +198,7 @@ namespace Veldedor.ViewModel
 
         private void OnStateButtonTouch()
         {
-            InfoBtnViewModel.ButtonState = EButtonState.Default;
+            InfoBtnViewModel.ButtonState = InfoBtnViewModel.ButtonState == EButtonState.Pressed ? EButtonState.Default : EButtonState.Pressed;
         }
 
         /// <summary>

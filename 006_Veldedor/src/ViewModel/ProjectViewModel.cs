@@ -96,9 +96,9 @@ namespace Veldedor.ViewModel
 
         private void ProjectPoiOnTouchEvent(object sender, System.EventArgs eventArgs)
         {
-            // The POI toggles the sheet. From Default, the opening is published before Open, and
-            // OpenEvent follows; in any other state the sheet is closed.
-            if (ProjectPoi.ButtonState == EButtonState.Default)
+            // The POI toggles the sheet. Its touch has already flipped its state, so Pressed
+            // opens: the opening is published before Open, and OpenEvent follows; Default closes.
+            if (ProjectPoi.ButtonState == EButtonState.Pressed)
             {
                 App.EventAggregator.GetEvent<ProjectSheetEvent>()
                     .Publish(new ProjectSheetEventArgs

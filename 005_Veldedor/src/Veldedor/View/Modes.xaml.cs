@@ -22,9 +22,8 @@ namespace Veldedor.View
         public Modes()
         {
             InitializeComponent();
-            // Each Modes control creates its own view model rather than inheriting one through
-            // DataContext.
-            this.ViewModel = new ModesViewModel();
+            // The view model comes through DataContext: the shell passes its ModesViewModel, whose
+            // TouchEvent it listens to.
         }
     }
 }
