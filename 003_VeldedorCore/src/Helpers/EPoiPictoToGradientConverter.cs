@@ -6,7 +6,6 @@ using System.Windows.Markup;
 using System.Windows.Media;
 using System.Windows.Media.Animation;
 using Veldedor.Core.Model;
-using Veldedor.Core.Model.Repositories;
 
 namespace Veldedor.Core.Helpers
 {

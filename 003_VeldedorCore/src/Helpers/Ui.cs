@@ -13,7 +13,7 @@ namespace Veldedor.Core.Helpers
         /// Additionally returns a vector with amount past the boundary axis.
         /// </summary>
         public static bool ElementPastBoundary(
-            FrameworkElement fe, out Vector pastEdgeVector)
+            this FrameworkElement fe, out Vector pastEdgeVector)
         {
             var isPast = false;
             pastEdgeVector = new Vector();
@@ -70,7 +70,7 @@ namespace Veldedor.Core.Helpers
         /// if feParent is not a visual ancestor of fe.
         /// </summary>
         public static bool ElementPastBoundary(
-            FrameworkElement fe, FrameworkElement feParent, out Vector pastEdgeVector)
+            this FrameworkElement fe, FrameworkElement feParent, out Vector pastEdgeVector)
         {
             var isPast = false;
             pastEdgeVector = new Vector();
@@ -113,7 +113,7 @@ namespace Veldedor.Core.Helpers
         /// No tolerance here: any overflow past an edge counts, and the vector is not returned.
         /// </summary>
         public static bool ElementPastBoundary(
-            FrameworkElement fe, FrameworkElement feParent)
+            this FrameworkElement fe, FrameworkElement feParent)
         {
             var isPast = false;
             Vector pastEdgeVector = new Vector();
@@ -157,7 +157,7 @@ namespace Veldedor.Core.Helpers
         /// back.
         /// </summary>
         public static bool ElementPastBoundaryNoTolerance(
-            FrameworkElement fe, FrameworkElement feParent, out Vector pastVector)
+            this FrameworkElement fe, FrameworkElement feParent, out Vector pastVector)
         {
             var isPast = false;
             pastVector = new Vector();
@@ -200,7 +200,7 @@ namespace Veldedor.Core.Helpers
         /// This is a depth-first search in child order that goes into each child's subtree before
         /// its siblings. It returns null when nothing matches.
         /// </summary>
-        public static T GetChildOfType<T>(DependencyObject depObj) where T : DependencyObject
+        public static T GetChildOfType<T>(this DependencyObject depObj) where T : DependencyObject
         {
             if (depObj == null) return null;
 
@@ -215,7 +215,7 @@ namespace Veldedor.Core.Helpers
             return null;
         }
 
-        public static bool IsChildOf(DependencyObject depObj, object refObj)
+        public static bool IsChildOf(this DependencyObject depObj, object refObj)
         {
             if (depObj == null || refObj == null) return false;
 

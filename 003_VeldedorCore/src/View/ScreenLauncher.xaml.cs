@@ -1,6 +1,7 @@
 #region
 
 using System.Windows;
+using System.Windows.Input;
 using Veldedor.Core.ViewModel;
 
 #endregion
@@ -34,6 +35,15 @@ namespace Veldedor.Core.View
         public void Init()
         {
             ViewModel.Init();
+        }
+
+        /// <summary>
+        /// The owner sets CloseCommand after DataContext and its setter raises nothing, so the
+        /// command is read at touch time rather than bound.
+        /// </summary>
+        private void OnCloseTouch(object sender, MouseButtonEventArgs e)
+        {
+            ViewModel.CloseCommand.Execute(null);
         }
     }
 }

@@ -145,9 +145,9 @@ namespace Veldedor.Core.ViewModel
                 {
                     IsLoading = false;
 
-                    // Any answer other than HAS_UPDATES, including no updates at all, shows the
+                    // Any answer other than Available, including no updates at all, shows the
                     // server-error text with a Continue label.
-                    if (_dataManager.GetUpdateAvailability() == EUpdateAvailability.HAS_UPDATES)
+                    if (_dataManager.GetUpdateAvailability() == EUpdateAvailability.Available)
                     {
                         HasUpdates = true;
                         InformationState = Resources.AvalaibleUpdates;
