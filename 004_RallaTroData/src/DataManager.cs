@@ -1,20 +1,19 @@
 using System;
 using System.Collections.Generic;
+using System.Configuration;
 using System.Data.Entity;
 using System.Linq;
 using System.Threading.Tasks;
 using System.Transactions;
-using Norbezo.Database;
-using RallaTro.Data.Context;
-using RallaTro.Data.Domain;
-using RallaTro.Data.Exception;
-using RallaTro.Data.Helper;
-using RallaTro.Data.Model;
+using Veldedor.Data.Context;
+using Veldedor.Data.Domain;
+using Veldedor.Data.Helper;
+using Veldedor.Data.Model;
 using NLog;
 using RestSharp;
 
 // ReSharper disable once CheckNamespace
-namespace RallaTro.Data
+namespace Veldedor.Data
 {
     public class DataManager
     {
@@ -29,7 +28,7 @@ namespace RallaTro.Data
 
         public DataManager(string authenticationKey)
         {
-            _restClient = new RestClient(WebServiceUrl);
+            _restClient = new RestClient(ConfigurationManager.AppSettings["WebServiceUrl"] ?? WebServiceUrl);
             Settings.GetInstance().authenticationKey = authenticationKey;
             _imagesIdToDownload = new List<ImageResponse>();
             _imagesToDelete = new List<int>();

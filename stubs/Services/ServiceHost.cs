@@ -1,5 +1,5 @@
 // Stand-in for the update web service and the licence server: one small HTTP server on this machine.
-// Started with `dotnet run --project stubs/Services -- <port> <data folder>`; tests start it in-process.
+// Started with `dotnet run --project stubs/Services -- <port> <data folder> [<api key>]`; tests start it in-process.
 using System;
 using System.IO;
 using System.Net;
@@ -13,10 +13,11 @@ namespace Services
         private readonly HttpListener _listener = new HttpListener();
         private readonly Thread _thread;
 
-        public ServiceHost(int port, string dataFolder)
+        public ServiceHost(int port, string dataFolder, string apiKey = null)
         {
             Port = port;
             DataFolder = dataFolder;
+            ApiKey = apiKey;
             _listener.Prefixes.Add("http://127.0.0.1:" + port + "/");
             _listener.Start();
             _thread = new Thread(Loop) { IsBackground = true };
@@ -25,11 +26,13 @@ namespace Services
 
         public int Port { get; }
         public string DataFolder { get; }
+        /// <summary>The update service's api-key; with none, every update request is refused.</summary>
+        public string ApiKey { get; }
         public string BaseUrl => "http://127.0.0.1:" + Port + "/";
 
         public static void Main(string[] args)
         {
-            using (var host = new ServiceHost(int.Parse(args[0]), args.Length > 1 ? args[1] : "."))
+            using (var host = new ServiceHost(int.Parse(args[0]), args.Length > 1 ? args[1] : ".", args.Length > 2 ? args[2] : null))
             {
                 Console.WriteLine("Services on " + host.BaseUrl);
                 Thread.Sleep(Timeout.Infinite);

@@ -1,4 +1,4 @@
-namespace RallaTro.Data.Domain
+namespace Veldedor.Data.Domain
 {  
     public class Settings
     {

@@ -1,0 +1,120 @@
+using System;
+using System.Configuration;
+using System.Data.Entity;
+using System.IO;
+using System.Linq;
+using System.Runtime.InteropServices;
+using System.Threading.Tasks;
+using Services;
+using Veldedor.Data;
+using Veldedor.Data.Context;
+using Veldedor.Data.Helper;
+using Veldedor.Data.Model;
+using Veldedor.Data.Repositories;
+using Xunit;
+
+namespace Veldedor.Tests
+{
+    /// <summary>
+    /// DataManager and the repository against the update stand-in, on a fresh SQLite file and image folder per test
+    /// (|DataDirectory| points at a temp copy of stubs/Services/data).
+    /// </summary>
+    public class DataManagerTests : IDisposable
+    {
+        private const string Key = "cle-de-test";
+        private readonly string _folder = Directory.CreateTempSubdirectory("veldedor-data-").FullName;
+        private ServiceHost _host;
+
+        private void Start()
+        {
+            Assert.SkipUnless(RuntimeInformation.ProcessArchitecture == Architecture.X64, "SQLite interop is x64 only: run under qemu");
+            var shipped = Path.Combine(AppContext.BaseDirectory, "UpdateData");
+            foreach (var file in Directory.GetFiles(shipped, "*", SearchOption.AllDirectories))
+            {
+                var copy = Path.Combine(_folder, Path.GetRelativePath(shipped, file));
+                Directory.CreateDirectory(Path.GetDirectoryName(copy));
+                File.Copy(file, copy);
+            }
+            AppDomain.CurrentDomain.SetData("DataDirectory", _folder);
+            DataBaseHelper.Initialize(new CreateDatabaseIfNotExists<DatabaseContext>());
+            _host = new ServiceHost(TestServices.FreePort(), _folder, Key);
+            ConfigurationManager.AppSettings["WebServiceUrl"] = _host.BaseUrl;
+        }
+
+        private static async Task<DataManager> Check(string key = Key)
+        {
+            var dataManager = new DataManager(key);
+            await dataManager.CheckUpdate();
+            return dataManager;
+        }
+
+        [Fact]
+        public async Task InstallUpdates_fills_the_database_and_the_images_then_nothing_is_new()
+        {
+            Start();
+            var dataManager = new DataManager(Key);
+            Assert.Equal(EUpdateAvailability.Unavailable, dataManager.GetUpdateAvailability());
+            await dataManager.CheckUpdate();
+            Assert.Equal(EUpdateAvailability.Available, dataManager.GetUpdateAvailability());
+            Assert.True(dataManager.HasUpdates());
+
+            await dataManager.InstallUpdates();
+
+            var repo = new ProjectZoneRepositories();
+            var zones = repo.GetAllProjects().OrderBy(z => z.Id).ToList();
+            Assert.Equal(new[] { "Centre-ville", "Les Berges", "Plateau Nord" }, zones.Select(z => z.Name));
+            Assert.Equal(new[] { 1, 2 }, zones[0].Projects.Select(p => p.Id).OrderBy(i => i));
+            Assert.Equal(1001, zones[0].Projects.Single(p => p.Id == 1).Images.Single().Id);
+            Assert.Equal(new[] { 111, 112 }, zones[0].Timelines.Select(t => t.ImageId).OrderBy(i => i));
+            Assert.Equal(101, zones[0].ImagesInformation.Single().Id);
+            Assert.Equal(1005, repo.GetAreaLessProject().Single().Images.Single().Id);
+            Assert.Equal(new[] { 3, 10 }, repo.GetNetworkProject().Select(t => t.LigneId).OrderBy(i => i));
+            Assert.StartsWith("Programme de rénovation", repo.GetAnruDescription());
+            Assert.StartsWith("Opération d'intérêt national", repo.GetOinDescription());
+            Assert.Equal(3001, repo.GetAnruImage());
+            foreach (var id in new[] { 101, 111, 112, 211, 1001, 1005, 2001, 2002, 3001 })
+                Assert.Equal(File.ReadAllBytes(Path.Combine(_folder, "images", id + ".png")), File.ReadAllBytes(ImageManager.GetImagePath(id)));
+
+            Assert.False((await Check()).HasUpdates());
+        }
+
+        [Fact]
+        public async Task A_later_change_deleting_a_project_and_resending_a_zone_is_applied()
+        {
+            Start();
+            await (await Check()).InstallUpdates();
+            var update = Path.Combine(_folder, "update.json");
+            File.WriteAllText(update, File.ReadAllText(update)
+                .Replace("\"Modified\": 1700000000, \"Id\": 1, \"Deleted\": false, \"Name\": \"Centre-ville\"", "\"Modified\": 1700000100, \"Id\": 1, \"Deleted\": false, \"Name\": \"Centre\"")
+                .Replace("\"Modified\": 1700000000, \"Id\": 3, \"Zone\": 2, \"Deleted\": false", "\"Modified\": 1700000100, \"Id\": 3, \"Zone\": 2, \"Deleted\": true"));
+
+            var dataManager = await Check();
+            Assert.True(dataManager.HasUpdates());
+            await dataManager.InstallUpdates();
+
+            var zones = new ProjectZoneRepositories().GetAllProjects().OrderBy(z => z.Id).ToList();
+            Assert.Equal("Centre", zones[0].Name);
+            Assert.Equal(new[] { 1001, 1002 }, zones[0].Projects.SelectMany(p => p.Images).Select(i => i.Id).OrderBy(i => i));
+            Assert.Equal(2, zones[0].Timelines.Count);
+            Assert.Empty(zones[1].Projects);
+            Assert.False(File.Exists(ImageManager.GetImagePath(1003)));
+            Assert.True(File.Exists(ImageManager.GetImagePath(1001)));
+        }
+
+        [Fact]
+        public async Task A_wrong_key_or_a_service_down_gives_InternalError()
+        {
+            Start();
+            Assert.Equal(EUpdateAvailability.InternalError, (await Check("mauvaise-cle")).GetUpdateAvailability());
+            _host.Dispose();
+            _host = null;
+            Assert.Equal(EUpdateAvailability.InternalError, (await Check()).GetUpdateAvailability());
+        }
+
+        public void Dispose()
+        {
+            _host?.Dispose();
+            Directory.Delete(_folder, true);
+        }
+    }
+}
