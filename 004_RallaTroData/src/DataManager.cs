@@ -234,8 +234,9 @@ namespace Veldedor.Data
                         databaseContext.ProjectZonesDB.FirstOrDefault(pz => pz.Id == project.Zone);
 
                     // If the zone is neither in the database nor in this update, the project is
-                    // silently dropped. A deleted flag is not checked on this branch.
-                    projectZoneToModify?.Projects.Add(CopyProjectDb(project));
+                    // silently dropped; a project marked deleted is not added back.
+                    if (!project.Deleted)
+                        projectZoneToModify?.Projects.Add(CopyProjectDb(project));
                 }
 
             }

@@ -1,13 +1,9 @@
 using System;
-using System.Configuration;
-using System.Data.Entity;
 using System.IO;
 using System.Linq;
-using System.Runtime.InteropServices;
 using System.Threading.Tasks;
 using Services;
 using Veldedor.Data;
-using Veldedor.Data.Context;
 using Veldedor.Data.Helper;
 using Veldedor.Data.Model;
 using Veldedor.Data.Repositories;
@@ -27,18 +23,7 @@ namespace Veldedor.Tests
 
         private void Start()
         {
-            Assert.SkipUnless(RuntimeInformation.ProcessArchitecture == Architecture.X64, "SQLite interop is x64 only: run under qemu");
-            var shipped = Path.Combine(AppContext.BaseDirectory, "UpdateData");
-            foreach (var file in Directory.GetFiles(shipped, "*", SearchOption.AllDirectories))
-            {
-                var copy = Path.Combine(_folder, Path.GetRelativePath(shipped, file));
-                Directory.CreateDirectory(Path.GetDirectoryName(copy));
-                File.Copy(file, copy);
-            }
-            AppDomain.CurrentDomain.SetData("DataDirectory", _folder);
-            DataBaseHelper.Initialize(new CreateDatabaseIfNotExists<DatabaseContext>());
-            _host = new ServiceHost(TestServices.FreePort(), _folder, Key);
-            ConfigurationManager.AppSettings["WebServiceUrl"] = _host.BaseUrl;
+            _host = TestServices.StartWithDatabase(_folder, Key);
         }
 
         private static async Task<DataManager> Check(string key = Key)

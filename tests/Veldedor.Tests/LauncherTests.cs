@@ -1,22 +1,15 @@
 using System;
 using System.Collections.Generic;
 using System.Configuration;
-using System.Data.Entity;
 using System.IO;
 using System.Resources;
-using System.Runtime.InteropServices;
 using System.Threading.Tasks;
 using Microsoft.Practices.Prism.Commands;
 using Services;
 using Veldedor.Core.Helpers;
 using Veldedor.Core.ViewModel;
-using Veldedor.Data.Context;
-using Veldedor.Data.Helper;
 using Veldedor.Data.Repositories;
 using Xunit;
-
-// The tests share process-wide settings (appSettings, |DataDirectory|): they run one at a time.
-[assembly: Xunit.v3.Parallelization(Mode = Xunit.Sdk.ParallelMode.None)]
 
 namespace Veldedor.Tests
 {
@@ -48,18 +41,7 @@ namespace Veldedor.Tests
         [Fact]
         public async Task Connected_with_updates_offers_them_and_validate_installs_then_nothing_new_ends_by_itself()
         {
-            Assert.SkipUnless(RuntimeInformation.ProcessArchitecture == Architecture.X64, "SQLite interop is x64 only: run under qemu");
-            var shipped = Path.Combine(AppContext.BaseDirectory, "UpdateData");
-            foreach (var file in Directory.GetFiles(shipped, "*", SearchOption.AllDirectories))
-            {
-                var copy = Path.Combine(_folder, Path.GetRelativePath(shipped, file));
-                Directory.CreateDirectory(Path.GetDirectoryName(copy));
-                File.Copy(file, copy);
-            }
-            AppDomain.CurrentDomain.SetData("DataDirectory", _folder);
-            DataBaseHelper.Initialize(new CreateDatabaseIfNotExists<DatabaseContext>());
-            _host = new ServiceHost(TestServices.FreePort(), _folder, Key);
-            ConfigurationManager.AppSettings["WebServiceUrl"] = _host.BaseUrl;
+            _host = TestServices.StartWithDatabase(_folder, Key);
             ConfigurationManager.AppSettings["ConnectionTestUrl"] = _host.BaseUrl;
             ConfigurationManager.AppSettings["AuthenticationKey"] = Key;
 
