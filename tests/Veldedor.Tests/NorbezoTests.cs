@@ -43,7 +43,8 @@ namespace Veldedor.Tests
             using (var host = TestServices.Start())
             {
                 ConfigurationManager.AppSettings["ConnectionTestUrl"] = host.BaseUrl;
-                Assert.True(Common.CheckInternetConnection(5));
+                // A first request under qemu can take more than a few seconds.
+                Assert.True(Common.CheckInternetConnection(60));
             }
             ConfigurationManager.AppSettings["ConnectionTestUrl"] = "http://127.0.0.1:" + TestServices.FreePort() + "/";
             Assert.False(Common.CheckInternetConnection(5));
