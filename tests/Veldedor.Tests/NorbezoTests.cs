@@ -43,8 +43,7 @@ namespace Veldedor.Tests
             using (var host = TestServices.Start())
             {
                 ConfigurationManager.AppSettings["ConnectionTestUrl"] = host.BaseUrl;
-                // A first request under qemu can take more than a few seconds.
-                Assert.True(Common.CheckInternetConnection(60));
+                Assert.True(Common.CheckInternetConnection(5));
             }
             ConfigurationManager.AppSettings["ConnectionTestUrl"] = "http://127.0.0.1:" + TestServices.FreePort() + "/";
             Assert.False(Common.CheckInternetConnection(5));

@@ -7,6 +7,7 @@ using System.Net.Sockets;
 using System.Runtime.CompilerServices;
 using System.Runtime.InteropServices;
 using System.Transactions;
+using RestSharp;
 using Services;
 using Veldedor.Data.Context;
 using Veldedor.Data.Helper;
@@ -38,7 +39,17 @@ namespace Veldedor.Tests
 
         public static ServiceHost Start(string dataFolder = null)
         {
-            return new ServiceHost(FreePort(), dataFolder ?? Path.GetTempPath());
+            return Answering(new ServiceHost(FreePort(), dataFolder ?? Path.GetTempPath()));
+        }
+
+        /// <summary>
+        /// Asks the stand-in once, untimed: under qemu a process's first HTTP exchange outlasts the program's
+        /// ten-second connection check, whichever test comes first.
+        /// </summary>
+        private static ServiceHost Answering(ServiceHost host)
+        {
+            new RestClient(host.BaseUrl).Execute(new RestRequest("test", Method.POST));
+            return host;
         }
 
         /// <summary>
@@ -57,7 +68,7 @@ namespace Veldedor.Tests
             }
             AppDomain.CurrentDomain.SetData("DataDirectory", folder);
             DataBaseHelper.Initialize(new CreateDatabaseIfNotExists<DatabaseContext>());
-            var host = new ServiceHost(FreePort(), folder, key);
+            var host = Answering(new ServiceHost(FreePort(), folder, key));
             ConfigurationManager.AppSettings["WebServiceUrl"] = host.BaseUrl;
             return host;
         }
