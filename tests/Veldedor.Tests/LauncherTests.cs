@@ -38,6 +38,9 @@ namespace Veldedor.Tests
             return viewModel;
         }
 
+        /// <summary>Under qemu the check and the install each take minutes (about 1.5 and 2 here): waits are ten minutes.</summary>
+        private static readonly TimeSpan Wait = TimeSpan.FromMinutes(10);
+
         [Fact]
         public async Task Connected_with_updates_offers_them_and_validate_installs_then_nothing_new_ends_by_itself()
         {
@@ -47,7 +50,7 @@ namespace Veldedor.Tests
 
             var ended = new TaskCompletionSource();
             var viewModel = Launch(ended);
-            for (var i = 0; i < 1200 && viewModel.ValidateLabel == null; i++) await Task.Delay(100, TestContext.Current.CancellationToken);
+            for (var i = 0; i < Wait.TotalMilliseconds / 100 && viewModel.ValidateLabel == null; i++) await Task.Delay(100, TestContext.Current.CancellationToken);
             Assert.True(viewModel.HasUpdates);
             Assert.False(viewModel.IsLoading);
             Assert.Equal(Text("AvalaibleUpdates"), viewModel.InformationState);
@@ -55,15 +58,16 @@ namespace Veldedor.Tests
             Assert.Equal(Text("SkipLabelLauncher"), viewModel.SkipLabel);
             Assert.False(ended.Task.IsCompleted);
 
+            await Task.Delay(1000, TestContext.Current.CancellationToken); // a touch comes after Init has ended
             viewModel.ValidateUpdateCommand.Execute(null);
             Assert.Equal(Text("DownloadingUpdates"), viewModel.InformationState);
-            await ended.Task.WaitAsync(TimeSpan.FromMinutes(2), TestContext.Current.CancellationToken);
+            await ended.Task.WaitAsync(Wait, TestContext.Current.CancellationToken);
             Assert.False(viewModel.IsLoading);
             Assert.Equal(3, new ProjectZoneRepositories().GetAllProjects().Count);
 
             var nothingNew = new TaskCompletionSource();
             Launch(nothingNew);
-            await nothingNew.Task.WaitAsync(TimeSpan.FromMinutes(2), TestContext.Current.CancellationToken);
+            await nothingNew.Task.WaitAsync(Wait, TestContext.Current.CancellationToken);
         }
 
         [Fact]
