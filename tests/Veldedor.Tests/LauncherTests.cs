@@ -38,7 +38,7 @@ namespace Veldedor.Tests
             return viewModel;
         }
 
-        /// <summary>Under qemu the check and the install each take minutes (about 1.5 and 2 here): waits are ten minutes.</summary>
+        /// <summary>Under qemu the check and the install each take more than a minute (80 and 100 s here, more on CI): waits are ten minutes.</summary>
         private static readonly TimeSpan Wait = TimeSpan.FromMinutes(10);
 
         [Fact]
