@@ -2,6 +2,7 @@ using System;
 using System.Linq;
 using System.Runtime.InteropServices;
 using System.Windows;
+using System.Windows.Controls;
 using System.Windows.Input;
 using System.Windows.Interop;
 using Veldedor.Modules.Model;
@@ -88,6 +89,12 @@ namespace Veldedor
             System.Console.WriteLine("scale " + e.DeltaManipulation.Scale.LengthSquared);
             // Set for every delta and cleared only when the manipulation completes.
             ViewModel.IsManipulating = true;
+            // A pinch resizes the map about the 1920x1080 frame's centre, the geometry the remap
+            // above reads back from ActualWidth/ActualHeight.
+            Image.Width *= e.DeltaManipulation.Scale.X;
+            Image.Height *= e.DeltaManipulation.Scale.Y;
+            Canvas.SetLeft(Image, (1920 - Image.Width) / 2);
+            Canvas.SetTop(Image, (1080 - Image.Height) / 2);
         }
     }
 }
