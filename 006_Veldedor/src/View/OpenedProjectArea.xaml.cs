@@ -209,10 +209,18 @@ namespace Veldedor.View
             if (ViewModel == null) return;
             if (ViewModel.ProjectAreaState != Model.EProjectAreaState.Open) return;
 
+            // A touch that has neither moved 10 units nor turned is still a tap: nothing moves, and
+            // ManipulationBtn_OnManipulationInertiaStarting cancels it.
+            if (_manipulatedId == 0 && e.CumulativeManipulation.Translation.Length < 10 && e.CumulativeManipulation.Rotation == 0)
+            {
+                e.Handled = true;
+                return;
+            }
+
             if (_manipulatedId == 0)
             {
-                // Walks three levels up from the touched element. The result is null unless that
-                // ancestor is a PoiListBtn.
+                // Walks three levels up from the manipulation source. The result is null unless that
+                // ancestor is a PoiListBtn (its Grid is the source).
                 var poiListElement = (VisualTreeHelper.GetParent(VisualTreeHelper.GetParent(VisualTreeHelper.GetParent((FrameworkElement)e.OriginalSource))) as UiElements.Button.PoiListBtn);
                 // A mostly vertical drag on the info scroll viewer scrolls it instead of moving
                 // the panel.
@@ -340,6 +348,13 @@ namespace Veldedor.View
 
         private void ManipulationBtn_OnManipulationInertiaStarting(object sender, ManipulationInertiaStartingEventArgs e)
         {
+            // A tap is cancelled: WPF then replays the touch as a click, which runs the
+            // MouseBinding of the button under the finger (the sheet's tabs, lists and buttons).
+            if (_manipulatedId == 0)
+            {
+                e.Cancel();
+                return;
+            }
             // Deceleration is in device-independent units per millisecond squared. A small value
             // lets a flick carry the panel far.
             e.TranslationBehavior = new InertiaTranslationBehavior() { DesiredDeceleration = 0.005 };

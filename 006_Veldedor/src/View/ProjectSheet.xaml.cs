@@ -192,9 +192,13 @@ namespace Veldedor.View
 
             if (ViewModel == null) return;
 
-            // The mode is fixed on the first delta and reset to 0 on Starting and Completed. Mode
-            // 1 means a mostly vertical drag starting on ScrollViewer scrolls the text. Anything
-            // else is mode 2, which moves the sheet.
+            // A touch that has neither moved 10 units nor turned is still a tap: nothing moves, and
+            // OnManipulationInertiaStarting cancels it.
+            if (_manipulatedId == 0 && e.CumulativeManipulation.Translation.Length < 10 && e.CumulativeManipulation.Rotation == 0) return;
+
+            // The mode is fixed on the first delta past the tap and reset to 0 on Starting and
+            // Completed. Mode 1 means a mostly vertical drag starting on ScrollViewer scrolls the
+            // text. Anything else is mode 2, which moves the sheet.
             if (_manipulatedId == 0) {
                 if (Equals(e.OriginalSource, ScrollViewer) && Math.Abs(translationRelativeToWindow.Y) > Math.Abs(translationRelativeToWindow.X)) {
                     _manipulatedId = 1;
@@ -308,10 +312,26 @@ namespace Veldedor.View
 
         private void OnManipulationInertiaStarting(object sender, ManipulationInertiaStartingEventArgs e)
         {
+            // A tap is cancelled: WPF then replays the touch as a click, which runs the
+            // MouseBinding of the button under the finger.
+            if (_manipulatedId == 0) {
+                e.Cancel();
+                return;
+            }
             // Deceleration is in DIP/ms². At 1 DIP/ms the sheet stops after 200 ms, having
             // travelled 100 DIP.
             e.TranslationBehavior = new InertiaTranslationBehavior { DesiredDeceleration = 0.005 };
             e.Handled = true;
+        }
+
+        /// <summary>
+        /// The zoom button toggles its own state first; the sheet then pauses or restarts the
+        /// slideshow from that state.
+        /// </summary>
+        private void ZoomBtn_OnMouseLeftButtonDown(object sender, MouseButtonEventArgs e)
+        {
+            ViewModel.ZoomBtnViewModel.TouchCommand.Execute(null);
+            ViewModel.TouchCommand.Execute(null);
         }
 
         public void Dispose()
