@@ -98,8 +98,8 @@ namespace Veldedor.Tests
             Assert.Equal("<FlowDocument xmlns=\"http://schemas.microsoft.com/winfx/2006/xaml/presentation\">"
                 + "<Paragraph FontWeight=\"Bold\" FontSize=\"24\"><Run Text=\"Titre\" /></Paragraph>"
                 + "<Paragraph><Run Text=\"Un \" /><Bold><Run Text=\"texte\" /></Bold><Run Text=\" &amp; \" /><Italic><Run Text=\"autre\" /></Italic><LineBreak /><Run Text=\"suite\" /></Paragraph>"
-                + "<List><ListItem><Paragraph><Run Text=\"un\" /></Paragraph></ListItem></List><Paragraph><Run Text=\"libre\" /></Paragraph></FlowDocument>",
-                HtmlToXamlConverter.ConvertHtmlToXaml("<h2>Titre</h2>\n<p class=\"x\">Un <b>texte</b> &amp; <em>autre</em><br/>suite</p><ul><li>un</li></ul>libre<!-- fin -->", true));
+                + "<List><ListItem><Paragraph><Run Text=\"un\" /></Paragraph></ListItem></List><Paragraph><Run Text=\"libre\" /></Paragraph><Paragraph><Run Text=\"{}{x} y\" /></Paragraph></FlowDocument>",
+                HtmlToXamlConverter.ConvertHtmlToXaml("<h2>Titre</h2>\n<p class=\"x\">Un <b>texte</b> &amp; <em>autre</em><br/>suite</p><ul><li>un</li></ul>libre<!-- fin --><p>{x} y</p>", true));
         }
 
         public void Dispose()

@@ -42,7 +42,8 @@ namespace Veldedor.Core.Helpers
                         var text = WebUtility.HtmlDecode(Regex.Replace(token.Value, "[ \t\r\n]+", " "));
                         if (text == " " && !(IsInline(Top(open)) || Top(open) == "Paragraph")) break;
                         Prepare(xaml, open, "Run");
-                        xaml.Append("<Run Text=\"" + SecurityElement.Escape(text) + "\" />");
+                        // Une valeur qui commence par { serait lue comme une extension de balisage : {} l'échappe.
+                        xaml.Append("<Run Text=\"" + (text.StartsWith("{") ? "{}" : "") + SecurityElement.Escape(text) + "\" />");
                         break;
                 }
             }

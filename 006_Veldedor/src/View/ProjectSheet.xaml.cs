@@ -77,10 +77,22 @@ namespace Veldedor.View
                     ScrollDown.Visibility = Visibility.Hidden;
                 }
 
-                // Unsubscribed in Dispose before ViewModel is cleared.
+                // Unsubscribed in OnDataContextChanged when the view model leaves.
                 ViewModel.SelectorViewModel.IndexChanged += OnIndexChanged;
             }));
             Unloaded += OnUnloaded;
+            DataContextChanged += OnDataContextChanged;
+        }
+
+        /// <summary>
+        /// A closed sheet leaves the Shell's list, whose container hands this view WPF's
+        /// disconnected item before Unloaded: the selector is unhooked from the view model that
+        /// leaves, so a closed view no longer slides.
+        /// </summary>
+        private void OnDataContextChanged(object sender, DependencyPropertyChangedEventArgs e)
+        {
+            var oldViewModel = e.OldValue as ProjectSheetViewModel;
+            if (oldViewModel != null) oldViewModel.SelectorViewModel.IndexChanged -= OnIndexChanged;
         }
 
         private void OnUnloaded(object sender, RoutedEventArgs e)

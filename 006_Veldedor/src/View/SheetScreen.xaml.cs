@@ -2,6 +2,7 @@ using System;
 using System.Windows;
 using System.Windows.Media.Animation;
 using System.Windows.Threading;
+using LoopPanel;
 using Veldedor.Model.Event;
 using Veldedor.ViewModel;
 
@@ -26,6 +27,30 @@ namespace Veldedor.View
 
             Loaded += OnLoaded;
             Unloaded += OnUnloaded;
+            DataContextChanged += OnDataContextChanged;
+        }
+
+        /// <summary>
+        /// This view follows the screen it shows: a tab of the same type keeps the view and changes
+        /// only its DataContext, and a closing zone takes it away before Unloaded. The screen that
+        /// leaves is unhooked and its slideshow stopped; the one that comes is hooked and its
+        /// photos are put at its selector's index.
+        /// </summary>
+        private void OnDataContextChanged(object sender, DependencyPropertyChangedEventArgs e)
+        {
+            var oldScreen = e.OldValue as SheetScreenViewModel;
+            if (oldScreen != null)
+            {
+                oldScreen.SelectorViewModel.IndexChanged -= OnIndexChanged;
+                oldScreen.StopSelector();
+            }
+            var newScreen = e.NewValue as SheetScreenViewModel;
+            if (newScreen != null)
+            {
+                newScreen.SelectorViewModel.IndexChanged += OnIndexChanged;
+                Image1.BeginAnimation(LoopingListBox.OffsetProperty, null);
+                Image1.Offset = newScreen.SelectorViewModel.CurrentIndex;
+            }
         }
 
         private void OnUnloaded(object sender, RoutedEventArgs e)
@@ -35,8 +60,7 @@ namespace Veldedor.View
 
         private void OnLoaded(object sender, RoutedEventArgs e)
         {
-            // Unsubscribes at once, so the initialisation and the IndexChanged subscription happen
-            // only on the first load.
+            // Unsubscribes at once, so the initialisation happens only on the first load.
             Loaded -= OnLoaded;
 
             // Animation init
@@ -44,7 +68,6 @@ namespace Veldedor.View
             {
                 ViewModel.ButtonState = ViewModel.ButtonState;
                 Image1.Offset = Image1.Offset;
-                ViewModel.SelectorViewModel.IndexChanged += OnIndexChanged;
             }));
         }
 

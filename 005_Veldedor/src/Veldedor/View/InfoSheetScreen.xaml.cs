@@ -28,6 +28,19 @@ namespace Veldedor.View
             // after it has completed.
             this.Dispatcher.InvokeAsync(InitializeComponent).Completed += OnCompleted;
             this.Unloaded += OnUnloaded;
+            this.DataContextChanged += OnDataContextChanged;
+        }
+
+        /// <summary>
+        /// Another info screen (INFO, ANRU, OIN) keeps this view and changes only its DataContext:
+        /// its text is filled again from the top, as on load.
+        /// </summary>
+        private void OnDataContextChanged(object sender, DependencyPropertyChangedEventArgs e)
+        {
+            if (!(e.OldValue is InfoScreenViewModel) || !(e.NewValue is InfoScreenViewModel)) return;
+            ScrollViewer.ScrollToTop();
+            ScrollUp.Visibility = Visibility.Hidden;
+            OnLoaded(this, null);
         }
 
         private void OnCompleted(object sender, EventArgs eventArgs)

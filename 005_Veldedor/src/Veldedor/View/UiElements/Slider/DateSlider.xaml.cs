@@ -52,6 +52,17 @@ namespace Veldedor.View.UiElements.Slider
             Dispatcher.Invoke(new Action(InitializeComponent));
 
             Loaded += OnLoaded;
+            DataContextChanged += OnDataContextChanged;
+        }
+
+        /// <summary>
+        /// A closing zone empties this view's ContentControl before Unloaded, so the date is
+        /// unhooked here, from the view model that leaves.
+        /// </summary>
+        private void OnDataContextChanged(object sender, DependencyPropertyChangedEventArgs e)
+        {
+            var oldViewModel = e.OldValue as DateSliderViewModel;
+            if (oldViewModel != null) oldViewModel.DateChanged -= ViewModelOnDateChanged;
         }
 
         private void OnLoaded(object sender, RoutedEventArgs routedEventArgs)
