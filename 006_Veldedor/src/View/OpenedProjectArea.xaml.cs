@@ -203,11 +203,12 @@ namespace Veldedor.View
 
         private void ManipulationBtn_OnManipulationDelta(object sender, ManipulationDeltaEventArgs e)
         {
-            var infoScreen = AreaSheet.SheetImg.GetChildOfType<InfoSheetScreen>();
-            var sheetScreen = AreaSheet.SheetImg.GetChildOfType<SheetScreen>();
-
+            // A closed zone ignores the rest of its inertia, which WPF goes on raising after removal.
             if (ViewModel == null) return;
             if (ViewModel.ProjectAreaState != Model.EProjectAreaState.Open) return;
+
+            var infoScreen = AreaSheet.SheetImg.GetChildOfType<InfoSheetScreen>();
+            var sheetScreen = AreaSheet.SheetImg.GetChildOfType<SheetScreen>();
 
             // A touch that has neither moved 10 units nor turned is still a tap: nothing moves, and
             // ManipulationBtn_OnManipulationInertiaStarting cancels it.

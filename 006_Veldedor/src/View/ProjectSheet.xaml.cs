@@ -196,13 +196,14 @@ namespace Veldedor.View
 
         private void OnManipulationDelta(object sender, ManipulationDeltaEventArgs e)
         {
+            // A closed sheet ignores the rest of its inertia, which WPF goes on raising after removal.
+            if (ViewModel == null) return;
+
             // Deltas arrive in MainContainer coordinates. Rotating by the negated angle expresses
             // them along the sheet's own axes. At 90°, a container drag of (0,10) becomes (10,0).
             RotateTransform inverseRotation = new RotateTransform(-_mRotation.Angle);
             Point translationRelativeToWindow =
                 inverseRotation.Transform(new Point(e.DeltaManipulation.Translation.X, e.DeltaManipulation.Translation.Y));
-
-            if (ViewModel == null) return;
 
             // A touch that has neither moved 10 units nor turned is still a tap: nothing moves, and
             // OnManipulationInertiaStarting cancels it.

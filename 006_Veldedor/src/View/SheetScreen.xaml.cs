@@ -3,6 +3,7 @@ using System.Windows;
 using System.Windows.Media.Animation;
 using System.Windows.Threading;
 using LoopPanel;
+using Veldedor.Model;
 using Veldedor.Model.Event;
 using Veldedor.ViewModel;
 
@@ -33,8 +34,9 @@ namespace Veldedor.View
         /// <summary>
         /// This view follows the screen it shows: a tab of the same type keeps the view and changes
         /// only its DataContext, and a closing zone takes it away before Unloaded. The screen that
-        /// leaves is unhooked and its slideshow stopped; the one that comes is hooked and its
-        /// photos are put at its selector's index.
+        /// leaves is unhooked, its slideshow stopped and its slide, if any, ended; the one that
+        /// comes is hooked and its photos are put at its selector's index. A new view runs the
+        /// slideshow of a screen that is not paused, as choosing its tab does.
         /// </summary>
         private void OnDataContextChanged(object sender, DependencyPropertyChangedEventArgs e)
         {
@@ -43,6 +45,7 @@ namespace Veldedor.View
             {
                 oldScreen.SelectorViewModel.IndexChanged -= OnIndexChanged;
                 oldScreen.StopSelector();
+                oldScreen.Animating = false;
             }
             var newScreen = e.NewValue as SheetScreenViewModel;
             if (newScreen != null)
@@ -50,6 +53,10 @@ namespace Veldedor.View
                 newScreen.SelectorViewModel.IndexChanged += OnIndexChanged;
                 Image1.BeginAnimation(LoopingListBox.OffsetProperty, null);
                 Image1.Offset = newScreen.SelectorViewModel.CurrentIndex;
+                if (oldScreen == null && newScreen.ButtonState == EButtonState.Default)
+                {
+                    newScreen.StartSelector();
+                }
             }
         }
 
@@ -140,8 +147,7 @@ namespace Veldedor.View
             Sb.Children.Add(animationOutText2);
             Sb.Children.Add(animationInText2);
 
-            // Animating is cleared only here, so if the storyboard never completes, later selector
-            // changes stay ignored.
+            // Animating is cleared here, or when the screen leaves this view before the end.
             Sb.Completed += (a, b) =>
             {
                 if (ViewModel != null)

@@ -998,7 +998,8 @@ namespace Veldedor.ViewModel
             {
                 return;
             }
-            int toRemove = 0;
+            // No zone has Id -1 (an Id is a position), so a zone that was not open removes nothing.
+            int toRemove = -1;
 
             foreach (int i in _openedAreaId)
             {
