@@ -88,7 +88,7 @@ namespace Norbezo.Utils
             var abd = new Appbardata();
             // cbSize must carry the struct size or the shell rejects the message.
             abd.cbSize = (uint)Marshal.SizeOf(abd);
-            abd.hWnd = new IntPtr(FindWindow("System_TrayWnd", null));
+            abd.hWnd = new IntPtr(FindWindow("Shell_TrayWnd", null));
 
             // SetState replaces the whole state, so AutoHide alone also clears AlwaysOnTop.
             abd.lParam = (int)AppBarStates.AutoHide;
@@ -123,7 +123,7 @@ namespace Norbezo.Utils
         {
             var abd = new Appbardata();
             abd.cbSize = (uint)Marshal.SizeOf(abd);
-            abd.hWnd = new IntPtr(FindWindow("System_TrayWnd", null));
+            abd.hWnd = new IntPtr(FindWindow("Shell_TrayWnd", null));
 
             // Setting AlwaysOnTop without AutoHide turns auto-hide off again.
             abd.lParam = (int)AppBarStates.AlwaysOnTop;
