@@ -124,6 +124,11 @@ namespace Veldedor.Tests
             Assert.True(File.Exists(Path.Combine(appRoot, "Kiosk.lnk")));
             Assert.False(await AutoUpdaterUtils.CheckUpdate("Kiosk", root, feed));
 
+            // A declination older than the package is updated, whatever version the package's own install has.
+            Directory.CreateDirectory(Path.Combine(root, "KioskCity", "app-1.0.0"));
+            await AutoUpdaterUtils.AutoUpdateDeclinationApp("Kiosk", "KioskCity", root, feed);
+            Assert.True(File.Exists(Path.Combine(root, "KioskCity", "app-1.2.0", "Kiosk.exe")));
+
             await AutoUpdaterUtils.UninstallPackage("Kiosk", root, feed);
             Assert.False(Directory.Exists(appRoot));
         }

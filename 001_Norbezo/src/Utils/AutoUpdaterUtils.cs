@@ -42,9 +42,8 @@ namespace Norbezo.Utils
         {
 
 
-            // The check uses packageId as the local package, while the update below uses
-            // localPackage.
-            var r = await CheckUpdate(packageId, rootDirectory, updateUrl);
+            // The check looks at the installed localPackage, as the update below does.
+            var r = await CheckUpdate(packageId, rootDirectory, updateUrl, localPackage);
             Console.WriteLine("hasUpdate");
             Console.WriteLine(r);
             if (!r)
@@ -197,7 +196,7 @@ namespace Norbezo.Utils
             shortcut.Save(file);
         }
 
-        public static async Task<bool> CheckUpdate(string packageId, string rootDirectory = null, string updateUrl = null)
+        public static async Task<bool> CheckUpdate(string packageId, string rootDirectory = null, string updateUrl = null, string localPackage = null)
         {
             if (string.IsNullOrEmpty(updateUrl))
                 updateUrl = UpdateServer + packageId;
@@ -208,7 +207,7 @@ namespace Norbezo.Utils
 
             Console.WriteLine("updateUrl");
             Console.WriteLine(updateUrl);
-            using (var updateMgr = new UpdateManager(updateUrl, packageId, rootDirectory))
+            using (var updateMgr = new UpdateManager(updateUrl, localPackage ?? packageId, rootDirectory))
             {
                 // Returns true only when at least one release is pending; a failed check throws to
                 // the caller.
