@@ -106,14 +106,14 @@ namespace Norbezo.Utils
                     {
                         Console.WriteLine($"exception 1: {exception}");
                         LogManager.GetCurrentClassLogger().Error(exception.Message);
-                        // Access errors are rethrown, but the outer catch logs them, so callers
-                        // never see any exception.
+                        // Access errors are rethrown; the outer catch logs them and rethrows to the caller.
                         throw;
                     }
                     catch (Exception exception)
                     {
                         Console.WriteLine($"exception 2: {exception}");
                         LogManager.GetCurrentClassLogger().Error(exception.Message);
+                        throw;
                     }
                 }
             }
@@ -121,6 +121,7 @@ namespace Norbezo.Utils
             {
                 Console.WriteLine($"exception 3: {exception}");
                 LogManager.GetCurrentClassLogger().Error(exception.Message);
+                throw;
             }
             Console.WriteLine("fin");
         }
@@ -241,6 +242,7 @@ namespace Norbezo.Utils
                 catch (Exception exception)
                 {
                     LogManager.GetCurrentClassLogger().Error(exception.Message);
+                    throw;
                 }
             }
         }
@@ -268,9 +270,9 @@ namespace Norbezo.Utils
             {
                 if (directory.Contains("app-") && isASquirrelInstall)
                 {
-                    // Replace removes every occurrence of packageId in the path, leaving the
-                    // Bellabex folder with a trailing backslash.
-                    rootDirectory = rootAppData.Replace(packageId, "");
+                    // Cuts packageId off the end of the path, leaving the Bellabex folder with a
+                    // trailing backslash.
+                    rootDirectory = rootAppData.Substring(0, rootAppData.Length - packageId.Length);
                     return true;
                 }
             }
@@ -303,7 +305,7 @@ namespace Norbezo.Utils
             {
                 if (directory.Contains("app-") && isASquirrelInstall)
                 {
-                    rootDirectory = rootAppData.Replace(packageId, "");
+                    rootDirectory = rootAppData.Substring(0, rootAppData.Length - packageId.Length);
                     return true;
                 }
             }

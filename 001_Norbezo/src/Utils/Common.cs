@@ -18,7 +18,7 @@ namespace Norbezo.Utils
             // Réglage PingHost, Google DNS par défaut
             string googleDns = ConfigurationManager.AppSettings["PingHost"] ?? "8.8.8.8";
 
-            Ping myPing = new Ping();
+            using Ping myPing = new Ping();
             try
             {
                 var reply = myPing.Send(googleDns, 2000);
