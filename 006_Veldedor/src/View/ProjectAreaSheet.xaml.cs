@@ -89,7 +89,7 @@ namespace Veldedor.View
 
         ~ProjectAreaSheet()
         {
-            Dispose();
+            if (Dispatcher.CheckAccess()) Dispose();
         }
     }
 }

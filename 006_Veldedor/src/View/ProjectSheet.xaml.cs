@@ -372,7 +372,7 @@ namespace Veldedor.View
             }
             _scrollTimer = null;
 
-            // The UI part runs only on the dispatcher thread. From the finalizer, only the timer,
+            // The UI part runs only on the dispatcher thread. From another thread, only the timer,
             // transforms and storyboard above are released.
             if (Dispatcher.CheckAccess()) {
                 if (ViewModel != null) {
@@ -440,7 +440,7 @@ namespace Veldedor.View
 
         ~ProjectSheet()
         {
-            Dispose();
+            if (Dispatcher.CheckAccess()) Dispose();
         }
     }
 }

@@ -160,8 +160,7 @@ namespace Veldedor.View
 
         public void Dispose()
         {
-            // Off the UI thread, as when called from the finalizer, the selector is neither
-            // unhooked nor stopped.
+            // Off the UI thread the selector is neither unhooked nor stopped.
             if (Dispatcher.CheckAccess())
             {
                 Dispatcher.Invoke(() =>
@@ -188,7 +187,7 @@ namespace Veldedor.View
 
         ~SheetScreen()
         {
-            Dispose();
+            if (Dispatcher.CheckAccess()) Dispose();
         }
     }
 }

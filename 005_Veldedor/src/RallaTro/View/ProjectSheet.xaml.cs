@@ -391,7 +391,7 @@ namespace RallaTro.View
             }
             _scrollTimer = null;
 
-            // On the finalizer thread this is false, so only the timer and transform cleanup above
+            // Off the UI thread this is false, so only the timer and transform cleanup above
             // runs there.
             if (Dispatcher.CheckAccess())
             {
@@ -479,12 +479,12 @@ namespace RallaTro.View
         }
 
         /// <summary>
-        /// Dispose can run twice, from Unloaded and here. The null checks above let the second pass
-        /// skip what is already released.
+        /// Dispose runs from Unloaded, and here only on the UI thread, since it touches UI objects.
+        /// The null checks above let a second pass skip what is already released.
         /// </summary>
         ~ProjectSheet()
         {
-            Dispose();
+            if (Dispatcher.CheckAccess()) Dispose();
         }
             #endregion //Constructor
     }

@@ -70,9 +70,12 @@ namespace Veldedor.View
             }));
         }
 
+        /// <summary>
+        /// The view can be loaded again: only the repeat that OnLoaded builds is stopped here.
+        /// </summary>
         private void OnUnloaded(object sender, RoutedEventArgs e)
         {
-            Dispose();
+            if (_scrollTimer != null) _scrollTimer.Stop();
         }
 
         /// <summary>
@@ -159,8 +162,8 @@ namespace Veldedor.View
         }
 
         /// <summary>
-        /// Detaches handlers, stops the timer and drops image and document references; also run on
-        /// unload and from the finalizer.
+        /// Detaches handlers, stops the timer and drops image and document references; run by the
+        /// finalizer only on the UI thread.
         /// </summary>
         public void Dispose()
         {
@@ -198,7 +201,7 @@ namespace Veldedor.View
 				InfoBlock = null;
 			}
 
-			// The view model is cleared only on the UI thread; a finalizer call skips this step.
+			// The view model is cleared only on the UI thread.
 			if (Dispatcher.CheckAccess()) {
 				Dispatcher.Invoke(() => {
 					ViewModel = null;
@@ -208,7 +211,7 @@ namespace Veldedor.View
 
         ~InfoSheetScreen()
         {
-            Dispose();
+            if (Dispatcher.CheckAccess()) Dispose();
         }
     }
 }

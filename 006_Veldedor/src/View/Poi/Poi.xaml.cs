@@ -17,8 +17,6 @@ namespace Veldedor.View.Poi
         public Poi()
         {
             this.InitializeComponent();
-            // Unloading disposes the control, so a reloaded Poi no longer has its view model.
-            this.Unloaded += new RoutedEventHandler(OnUnloaded);
         }
 
         void OnUnloaded(object sender, RoutedEventArgs e)
@@ -29,8 +27,7 @@ namespace Veldedor.View.Poi
         public void Dispose()
         {
             this.Unloaded -= new RoutedEventHandler(OnUnloaded);
-            // Queued on the dispatcher because the finalizer runs off the UI thread and these
-            // members belong to it.
+            // Queued on the dispatcher because these members belong to the UI thread.
             this.Dispatcher.InvokeAsync(() =>
             {
                 ViewModel = null;
@@ -43,7 +40,7 @@ namespace Veldedor.View.Poi
 
         ~Poi()
         {
-            Dispose();
+            if (Dispatcher.CheckAccess()) Dispose();
         }
     }
 }

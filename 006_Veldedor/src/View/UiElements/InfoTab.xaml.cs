@@ -75,7 +75,7 @@ namespace Veldedor.View.UiElements
 		/// </summary>
 		~InfoTab()
 		{
-			Dispose();
+			if (Dispatcher.CheckAccess()) Dispose();
 		}
 	}
 }

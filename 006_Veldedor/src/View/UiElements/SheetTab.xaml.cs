@@ -71,7 +71,7 @@ namespace Veldedor.View.UiElements
 		}
 		~SheetTab()
 		{
-			Dispose();
+			if (Dispatcher.CheckAccess()) Dispose();
 		}
 	}
 }

@@ -74,7 +74,7 @@ namespace Veldedor.View.UiElements
         /// </summary>
         ~SheetTab()
         {
-            Dispose();
+            if (Dispatcher.CheckAccess()) Dispose();
         }
     }
 }
