@@ -317,6 +317,8 @@ namespace Veldedor.View
         private void OnManipulationStarting(object sender, ManipulationStartingEventArgs e)
         {
             ViewModel.OnManipulationStarting();
+            // A new gesture bounces on its own axes, not on those of the previous one.
+            _isLeftRight = _isUpDown = false;
             // MainContainer is also the reference for the boundary checks in OnManipulationDelta.
             e.ManipulationContainer = App.MainContainer;
             e.Handled = true;

@@ -350,6 +350,8 @@ namespace RallaTro.View
         private void OnManipulationStarting(object sender, ManipulationStartingEventArgs e)
         {
             ViewModel.OnManipulationStarting();
+            // A new gesture bounces on its own axes, not on those of the previous one.
+            _isLeftRight = _isUpDown = false;
             // Deltas are reported in the stage's coordinates rather than the sheet's, so rotating
             // or moving the sheet does not change the frame its own deltas are measured in.
             e.ManipulationContainer = App.MainContainer;
