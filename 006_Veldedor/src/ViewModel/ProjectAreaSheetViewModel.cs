@@ -275,13 +275,13 @@ namespace Veldedor.ViewModel
         }
 
         /// <summary>
-        /// The outgoing theme screen's POIs lose TabSelected before the target is chosen. A null or
-        /// info screen is skipped by SetPoiSelection.
+        /// The outgoing theme screen's POIs lose TabSelected once another screen is shown; the tab
+        /// of the screen already shown changes nothing. A null or info screen is skipped by
+        /// SetPoiSelection.
         /// </summary>
         private void SetNewScreen(SheetTabViewModel sheetBtnViewModel)
         {
             var screen = CurrentScreen as SheetScreenViewModel;
-            SetPoiSelection(screen, false);
 
             // Each theme tab has a fixed colour. Info uses AreaColor; Anru and Oin share one
             // colour. A ButtonType not listed leaves the screen unchanged.
@@ -348,6 +348,7 @@ namespace Veldedor.ViewModel
 
                     break;
             }
+            SetPoiSelection(screen, false);
         }
 
         private void ProcessInfoScreen(InfoScreenViewModel infoScreen, SolidColorBrush areaColor)
@@ -357,13 +358,18 @@ namespace Veldedor.ViewModel
         }
 
         /// <summary>
-        /// Order matters. The slideshow is started or stopped from the target's own pause state
-        /// before that state is overwritten below.
+        /// Order matters. The pause state is carried over first, so the slideshow is started or
+        /// stopped from the state the target then shows.
         /// </summary>
         private void ProcessPoiScreen(SheetScreenViewModel sheetScreenViewModel, SolidColorBrush convertFrom)
         {
             ColorBrush = convertFrom;
             SetPoiSelection(sheetScreenViewModel, true);
+
+            // Pause state carries over only from another theme screen. Coming from an info screen,
+            // the target keeps its own.
+            var targetScreen = CurrentScreen as SheetScreenViewModel;
+            if (targetScreen != null) sheetScreenViewModel.ButtonState = targetScreen.ButtonState;
 
             if (sheetScreenViewModel.ButtonState == EButtonState.Default)
             {
@@ -373,11 +379,6 @@ namespace Veldedor.ViewModel
             {
                 sheetScreenViewModel.StopSelector();
             }
-
-            // Pause state carries over only from another theme screen. Coming from an info screen,
-            // the target keeps its own.
-            var targetScreen = CurrentScreen as SheetScreenViewModel;
-            if (targetScreen != null) sheetScreenViewModel.ButtonState = targetScreen.ButtonState;
 
             CurrentScreen = sheetScreenViewModel;
         }

@@ -198,9 +198,9 @@ namespace RallaTro.ViewModel
 
 		private void SetNewScreen(SheetTabViewModel sheetBtnViewModel)
 		{
-			// The old screen's POIs are deselected before any early return, so tapping the current
-			// tab still clears its selection.
-			SetPoiSelection(CurrentScreen as SheetScreenViewModel, false);
+			// The old screen's POIs are deselected once another screen is shown, so tapping the
+			// current tab keeps its selection.
+			var oldScreen = CurrentScreen as SheetScreenViewModel;
 
 			// Each case returns early when its screen is already shown, leaving colour and
 			// selector untouched.
@@ -237,6 +237,7 @@ namespace RallaTro.ViewModel
 					ProcessInfoScreen(OinScreen, (SolidColorBrush)new BrushConverter().ConvertFrom("#8a9fa4"));
 					break;
 			}
+			SetPoiSelection(oldScreen, false);
 
 
 		}
@@ -249,12 +250,17 @@ namespace RallaTro.ViewModel
 
 		/// <summary>
 		/// Opens a POI screen: marks its POIs as tab-selected and starts or stops its slideshow
-		/// from its own pressed state.
+		/// from the pressed state it ends up showing.
 		/// </summary>
 		private void ProcessPoiScreen(SheetScreenViewModel sheetScreenViewModel, SolidColorBrush convertFrom)
 		{
 			ColorBrush = convertFrom;
 			SetPoiSelection(sheetScreenViewModel, true);
+
+			// The pressed state carries over from the previous sheet screen, so a paused slideshow
+			// stays paused across tabs; the selector then follows that state.
+			var sheetScreen = CurrentScreen as SheetScreenViewModel;
+			if (sheetScreen != null) sheetScreenViewModel.ButtonState = sheetScreen.ButtonState;
 
 			if (sheetScreenViewModel.ButtonState == Model.EButtonState.Default)
 			{
@@ -264,12 +270,6 @@ namespace RallaTro.ViewModel
 			{
 				sheetScreenViewModel.StopSelector();
 			}
-
-			// The pressed state carries over from the previous sheet screen, so a paused slideshow
-			// stays paused in the UI across tabs; the selector was already set from the new
-			// screen's old state.
-			var sheetScreen = CurrentScreen as SheetScreenViewModel;
-			if (sheetScreen != null) sheetScreenViewModel.ButtonState = sheetScreen.ButtonState;
 			CurrentScreen = sheetScreenViewModel;
 		}
 
