@@ -58,12 +58,14 @@ namespace Veldedor.ViewModel.UiElements.Selector
             {
                 // This one-shot timer selects the first item after one second and then stops
                 // itself. OnSelection ignores events while IndexChanged has no handler, so
-                // handlers attached within that second still get this selection.
+                // handlers attached within that second still get this selection. After a Release
+                // in that second there is no item to select.
                 DispatcherTimer tempTimer = new DispatcherTimer() { Interval = new TimeSpan(0, 0, 0, 1) };
                 tempTimer.Tick += (a, b) =>
                 {
-                    App.EventAggregator.GetEvent<SelectionEvent>()
-                        .Publish(new SelectionEventArgs { Sender = SelectorItemCollection[0], Positif = true });
+                    if (SelectorItemCollection.Count > 0)
+                        App.EventAggregator.GetEvent<SelectionEvent>()
+                            .Publish(new SelectionEventArgs { Sender = SelectorItemCollection[0], Positif = true });
                     tempTimer.Stop();
                 };
                 tempTimer.Start();
@@ -118,6 +120,8 @@ namespace Veldedor.ViewModel.UiElements.Selector
             }
             if (_selectorSize > 1)
                 _timer.Stop();
+            // No item is left, so StartDiaporama must not start the timer again.
+            _selectorSize = 0;
 
             SelectorItemCollection.Clear();
             App.EventAggregator.GetEvent<SelectionEvent>().Unsubscribe(OnSelection);

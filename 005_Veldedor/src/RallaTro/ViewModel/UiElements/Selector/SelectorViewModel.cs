@@ -62,15 +62,17 @@ namespace RallaTro.ViewModel.UiElements.Selector
             if (SelectorItemCollection != null && SelectorItemCollection.Count > 0)
             {
                 // The first item is selected after a one-second delay and only once, since the
-                // timer stops itself in its own tick.
+                // timer stops itself in its own tick; after a Release in that second there is no
+                // item to select.
                 var tempTimer = new DispatcherTimer { Interval = new TimeSpan(0,0,0,1)};
                 tempTimer.Tick+=(param0, param1) =>
                 {
-                    App.EventAggregator.GetEvent<SelectionEvent>().Publish(new SelectionEventArgs
-                    {
-                        Sender = SelectorItemCollection[0],
-                        Positif = true
-                    });
+                    if (SelectorItemCollection.Count > 0)
+                        App.EventAggregator.GetEvent<SelectionEvent>().Publish(new SelectionEventArgs
+                        {
+                            Sender = SelectorItemCollection[0],
+                            Positif = true
+                        });
                     tempTimer.Stop();
                 };
                 tempTimer.Start();
@@ -108,7 +110,7 @@ namespace RallaTro.ViewModel.UiElements.Selector
             obj.SelectionIndex = SelectorItemCollection.IndexOf(obj.Sender);
             CurrentIndex = obj.SelectionIndex;
             foreach (var item in SelectorItemCollection)
-                item.ButtonState = item==obj.Sender?Model.EButtonState.Default:Model.EButtonState.Pressed;
+                item.ButtonState = item==obj.Sender?Model.EButtonState.Pressed:Model.EButtonState.Default;
             IndexChanged(this, obj);
         }
 
@@ -129,6 +131,8 @@ namespace RallaTro.ViewModel.UiElements.Selector
             {
                 _timer.Stop();
             }
+            // No slot is left, so StartDiaporama must not start the timer again.
+            _selectorSize = 0;
             SelectorItemCollection.Clear();
             App.EventAggregator.GetEvent<SelectionEvent>().Unsubscribe(OnSelection);
         }
