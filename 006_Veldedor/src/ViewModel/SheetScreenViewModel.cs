@@ -189,14 +189,16 @@ namespace Veldedor.ViewModel
         }
 
         /// <summary>
-        /// Toggles pause. Pausing marks the list button at the selector's index and stops the
-        /// slideshow; resuming restarts it.
+        /// Toggles pause. Pausing marks the list button at the selector's index, and only that one,
+        /// and stops the slideshow; resuming restarts it.
         /// </summary>
         private void OnTouch()
         {
             if (ButtonState == EButtonState.Default)
             {
                 ButtonState = EButtonState.Pressed;
+                foreach (var poiListBtnViewModel in PoiListCollection)
+                    poiListBtnViewModel.ButtonState = EButtonState.Default;
                 PoiListCollection[SelectorViewModel.CurrentIndex].ButtonState = EButtonState.Pressed;
                 StopSelector();
             }

@@ -146,7 +146,8 @@ namespace RallaTro.ViewModel
 			{
 				 ButtonState = EButtonState.Pressed;
 				// Assumes the selector index stays within PoiListCollection, which has one item
-				// per POI.
+				// per POI. Only that item is left pressed.
+				foreach (var button in PoiListCollection) button.ButtonState = EButtonState.Default;
 				PoiListCollection[SelectorViewModel.CurrentIndex].ButtonState =  EButtonState.Pressed;
 				StopSelector();
 			}
