@@ -721,8 +721,8 @@ namespace Veldedor.ViewModel
             OinInfoViewModel = new InfoAnruOinViewModel { Mode = EMode.OIN };
             OinInfoViewModel.Text = oinDescription;
 
-            // A zone's Id is its position in ProjectAreaCollection. OnAreaOpen indexes the
-            // collection by Id, so it relies on this.
+            // A zone's Id is its position in ProjectAreaCollection. OnAreaOpen finds a zone by
+            // its Id, as the dummy zones' Ids are not their positions.
             int id = 0;
             ProjectAreaCollection = new ObservableCollection<ProjectAreaViewModel>();
             foreach (ProjectZoneDB projectZoneDb in projectZoneDbs)
@@ -979,10 +979,9 @@ namespace Veldedor.ViewModel
             }
             if (_openedAreaId.Count > 0)
             {
-                // Indexes the collection by Id, which is valid only while Id equals the zone's
-                // position, as InitializeUsingDb assigns it. The new zone gets a ZIndex one above
-                // the oldest open zone.
-                vm.ZIndex = ProjectAreaCollection[_openedAreaId[0]].ZIndex + 1;
+                // The oldest open zone is found by its Id, which is not its position among the
+                // dummy zones. The new zone gets a ZIndex one above it.
+                vm.ZIndex = ProjectAreaCollection.First(p => p.Id == _openedAreaId[0]).ZIndex + 1;
             }
             // Added at the end so that index 0 stays the oldest open zone.
             _openedAreaId.Add(vm.Id);
@@ -998,7 +997,7 @@ namespace Veldedor.ViewModel
             {
                 return;
             }
-            // No zone has Id -1 (an Id is a position), so a zone that was not open removes nothing.
+            // No zone has Id -1, so a zone that was not open removes nothing.
             int toRemove = -1;
 
             foreach (int i in _openedAreaId)

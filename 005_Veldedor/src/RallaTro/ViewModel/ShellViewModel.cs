@@ -735,7 +735,8 @@ namespace RallaTro.ViewModel
             foreach (ProjectZoneDB projectZoneDb in projectZoneDbs)
             {
                 // Zone Id equals its position in ProjectAreaCollection, because index rises by one
-                // per Add. OnAreaOpen relies on this when it indexes the collection by an id.
+                // per Add. OnAreaOpen finds a zone by its id, as the dummy zones' ids are not their
+                // positions.
                 var area =
                     new ProjectAreaViewModel()
                     {
@@ -963,10 +964,10 @@ namespace RallaTro.ViewModel
             }
             if (_openedAreaId.Count > 0)
             {
-                // Indexes ProjectAreaCollection by id, which only works while zone Id equals its
-                // position in the collection. The new zone is placed one level above the oldest
-                // open zone, not above the newest.
-                projectArea.ZIndex = ProjectAreaCollection[_openedAreaId[0]].ZIndex+1;
+                // Finds the oldest open zone by its id, which is not its position among the dummy
+                // zones. The new zone is placed one level above the oldest open zone, not above
+                // the newest.
+                projectArea.ZIndex = ProjectAreaCollection.First(a => a.Id == _openedAreaId[0]).ZIndex+1;
             }
             _openedAreaId.Add(projectArea.Id);
         }
@@ -982,7 +983,8 @@ namespace RallaTro.ViewModel
             {
                 return;
             }
-            int val = 0;
+            // No zone has id -1, so a zone that was not open removes nothing.
+            int val = -1;
 
             foreach (var i in _openedAreaId)
             {
