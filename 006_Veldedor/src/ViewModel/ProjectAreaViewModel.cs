@@ -166,9 +166,9 @@ namespace Veldedor.ViewModel
 
             var img = new BitmapImage(new Uri(path));
             // Project positions are stored in the image's pixel space and scaled to the 500-unit
-            // map; for a 1000 x 800 image, scaleX is 0.5 and scaleY is 0.625.
-            var scaleX = 500 / img.Width ; // Size of the map will ALWAYS be 500 X 500
-            var scaleY = 500 / img.Height ;
+            // map; for a 1000 x 800 pixel image, scaleX is 0.5 and scaleY is 0.625 whatever its DPI.
+            var scaleX = 500.0 / img.PixelWidth ; // Size of the map will ALWAYS be 500 X 500
+            var scaleY = 500.0 / img.PixelHeight ;
 
             ProjectCollection = new ObservableCollection<ProjectViewModel>();
             if (projects != null && projects.Count > 0)

@@ -155,10 +155,10 @@ namespace RallaTro.ViewModel
         public void Initialize(List<ProjectDB> projects, List<TimelineDB> timelines, List<ImageIdDB> imagesInformation, string information)
         {
             // The first timeline image gives the scale between stored project positions and the
-            // 500-unit map: for an image 1000 wide, scaleX is 0.5.
+            // 500-unit map: for an image 1000 pixels wide, scaleX is 0.5 whatever its DPI.
             BitmapImage img = new BitmapImage(new Uri(ImageManager.GetImagePath(timelines[0].ImageId)));
-            double scaleX = 500 / img.Width;
-            double scaleY = 500 / img.Height;
+            double scaleX = 500.0 / img.PixelWidth;
+            double scaleY = 500.0 / img.PixelHeight;
 
             ProjectCollection = new ObservableCollection<ProjectViewModel>();
 
