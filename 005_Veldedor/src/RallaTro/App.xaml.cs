@@ -43,9 +43,9 @@ namespace RallaTro
 			base.OnStartup(e);
 
 			Current.ShutdownMode = ShutdownMode.OnMainWindowClose;
-            // Shutdown here is only requested, so the rest of OnStartup still runs and the
-            // launcher still opens briefly for the second copy.
-            IsAppAlreadyRunning();
+            // Shutdown here is only requested, so OnStartup returns at once for the second copy,
+            // before the launcher, the update and the database.
+            if (IsAppAlreadyRunning()) return;
             DispatcherUnhandledException += OnDispatcherUnhandledException;
             LogManager.GetCurrentClassLogger().Info(GC.GetTotalMemory(false));
 
@@ -82,7 +82,7 @@ namespace RallaTro
             DataBaseHelper.Initialize(new CreateDatabaseIfNotExists<DatabaseContext>());
         }
 
-        private static void IsAppAlreadyRunning()
+        private static bool IsAppAlreadyRunning()
         {
             Process proc = Process.GetCurrentProcess();
             Process[] allProc = Process.GetProcessesByName(proc.ProcessName);
@@ -104,7 +104,9 @@ namespace RallaTro
             {
                 SetForegroundWindow(otherProcess.MainWindowHandle);
                 Current.Shutdown();
+                return true;
             }
+            return false;
         }
 
         private void OnClose()

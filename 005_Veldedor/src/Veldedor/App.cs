@@ -43,8 +43,8 @@ namespace Veldedor
             base.OnStartup(e);
             Current.ShutdownMode = ShutdownMode.OnMainWindowClose;
             // Runs before the launcher is created so a second copy brings the running one forward
-            // and exits instead of opening another window.
-            IsAppAlreadyRunning();
+            // and exits instead of opening another window or touching the database.
+            if (IsAppAlreadyRunning()) return;
             DispatcherUnhandledException += OnDispatcherUnhandledException;
 
             LogManager.GetCurrentClassLogger().Info(GC.GetTotalMemory(false));
@@ -69,7 +69,7 @@ namespace Veldedor
             }
         }
 
-        private static void IsAppAlreadyRunning()
+        private static bool IsAppAlreadyRunning()
         {
             var currentProcess = Process.GetCurrentProcess();
             var procList = Process.GetProcessesByName(currentProcess.ProcessName).ToList();
@@ -87,10 +87,12 @@ namespace Veldedor
             if (processToBeKilled != null)
             {
                 SetForegroundWindow(processToBeKilled.MainWindowHandle);
-                // Shutdown is queued on the dispatcher, so the rest of OnStartup still runs in
-                // this second copy before it exits.
+                // Shutdown is queued on the dispatcher, so OnStartup returns at once in this
+                // second copy before it exits.
                 Current.Shutdown();
+                return true;
             }
+            return false;
         }
 
         private void OnClose()
