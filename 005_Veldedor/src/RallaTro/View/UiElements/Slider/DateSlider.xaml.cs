@@ -23,6 +23,7 @@ namespace RallaTro.View.UiElements.Slider
         // ReSharper disable once TooManyDeclarations
         private DispatcherTimer _timer;
         private double _offset;
+        private double _wantedValue;
 
         public double TranslateY
         {
@@ -95,11 +96,11 @@ namespace RallaTro.View.UiElements.Slider
         private void ViewModelOnDateChanged(object sender, EventArgs eventArgs)
         {
             var tmp = sender as SliderBtnViewModel;
-            var cur = tmp.Y - 12;
+            _wantedValue = tmp.Y - 12;
 
             // Restarting the timer drops any running animation and starts a new one from the
             // current position.
-            _offset = cur - TranslateY;
+            _offset = _wantedValue - TranslateY;
             _count = 0;
 
             _timer.Stop();
@@ -112,10 +113,11 @@ namespace RallaTro.View.UiElements.Slider
 
             TranslateY += ((_offset * RefreshRate) / Duration);
 
-            // Stops on the 14th tick, when the count first reaches 210, after 14 × 15/200 = 1.05
-            // of the offset has been applied.
+            // Stops on the 14th tick, when the count first reaches 210, and puts the thumb on its
+            // target, which 14 × 15/200 = 1.05 of the offset would pass.
             if (_count >= Duration)
             {
+                TranslateY = _wantedValue;
                 _timer.Stop();
             }
         }

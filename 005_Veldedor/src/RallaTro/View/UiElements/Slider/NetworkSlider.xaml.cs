@@ -67,10 +67,11 @@ namespace RallaTro.View.UiElements.Slider
 
             TranslateX += ((_offset * RefreshRate) / Duration);
 
-            // Stops after 13 ticks (count 195 ≥ 185), having applied 13 × 15/200 = 0.975 of the
-            // offset, or earlier once within 0.1 of the target.
+            // Stops after 13 ticks (count 195 ≥ 185), or earlier once within 0.1 of the target, and
+            // puts the thumb on the target, which 13 × 15/200 = 0.975 of the offset falls short of.
             if (_count >= 185 || Math.Abs(TranslateX - _wantedValue) < 0.1)
             {
+                TranslateX = _wantedValue;
                 _timer.Stop();
             }
         }

@@ -25,6 +25,7 @@ namespace Veldedor.View.UiElements.Slider
         private int _count;
         private DispatcherTimer _timer;
         private double _offset;
+        private double _wantedValue;
 
         public double TranslateY
         {
@@ -109,11 +110,11 @@ namespace Veldedor.View.UiElements.Slider
         private void ViewModelOnDateChanged(object sender, EventArgs eventArgs)
         {
             // The sender must be a SliderBtnViewModel, or this throws.
-            double commutedTo = (sender as SliderBtnViewModel).Y - 12;
+            _wantedValue = (sender as SliderBtnViewModel).Y - 12;
 
-            // The total distance is captured once and covered in equal steps. Restarting the timer
-            // drops any animation already running.
-            _offset = commutedTo - TranslateY;
+            // The total distance is captured once and covered in equal steps, the last one cut at
+            // the target. Restarting the timer drops any animation already running.
+            _offset = _wantedValue - TranslateY;
 
             _count = 0;
             _timer.Stop();
@@ -123,12 +124,13 @@ namespace Veldedor.View.UiElements.Slider
         private void TimerOnTick(object sender, EventArgs eventArgs)
         {
             _count += RefreshRate;
-            // Each tick moves offset × 15/200. After 14 ticks (210 ms ≥ 200) the thumb has moved
-            // 105% of the offset, so it ends slightly past the target.
+            // Each tick moves offset × 15/200. The 14th tick (210 ms ≥ 200) would leave the thumb
+            // past the target (105% of the offset), so it puts the thumb on the target.
             TranslateY += _offset * (RefreshRate) / Duration;
 
             if (_count >= Duration)
             {
+                TranslateY = _wantedValue;
                 _timer.Stop();
             }
         }

@@ -65,10 +65,11 @@ namespace Veldedor.View.UiElements.Slider
             _count += RefreshRate;
             TranslateX += _offset * (RefreshRate) / Duration;
 
-            // Stops after 13 ticks (195 ≥ 185) or once within 0.1 px of the target. This avoids
-            // the overshoot that DateSlider has.
+            // Stops after 13 ticks (195 ≥ 185) or once within 0.1 px of the target, then puts the
+            // thumb on the target, which 13 steps of 7.5% fall short of.
             if (_count < Duration - RefreshRate && Math.Abs(TranslateX - _wantedValue) >= 0.1) return;
 
+            TranslateX = _wantedValue;
             _timer.Stop();
         }
 
