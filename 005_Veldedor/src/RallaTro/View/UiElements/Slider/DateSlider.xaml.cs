@@ -24,6 +24,7 @@ namespace RallaTro.View.UiElements.Slider
         private DispatcherTimer _timer;
         private double _offset;
         private double _wantedValue;
+        private double _startY;
 
         public double TranslateY
         {
@@ -126,9 +127,9 @@ namespace RallaTro.View.UiElements.Slider
         {
             // Drags ending at 4 or less, or at 248 or more, are ignored, which keeps the arc's
             // square root defined.
-            if (TranslateY + e.CumulativeManipulation.Translation.Y > 4)
+            if (_startY + e.CumulativeManipulation.Translation.Y > 4)
             {
-                if (TranslateY + e.CumulativeManipulation.Translation.Y < 248)
+                if (_startY + e.CumulativeManipulation.Translation.Y < 248)
                 {
                     // ReSharper disable once LoopCanBeConvertedToQuery
                     foreach (var s in ViewModel.BtnCollection)
@@ -137,9 +138,9 @@ namespace RallaTro.View.UiElements.Slider
                         // the drag pulls it more than 5 away.
                         if (Math.Abs(_mTranslation.Y + 16 - s.Y) < 5)
                         {
-                            if (Math.Abs(_mTranslation.Y + 16 + e.CumulativeManipulation.Translation.Y - s.Y) > 5)
+                            if (Math.Abs(_startY + 16 + e.CumulativeManipulation.Translation.Y - s.Y) > 5)
                             {
-                                TranslateY += e.CumulativeManipulation.Translation.Y;
+                                TranslateY = _startY + e.CumulativeManipulation.Translation.Y;
                             }
                             else
                             {
@@ -150,7 +151,7 @@ namespace RallaTro.View.UiElements.Slider
                         }
                     }
 
-                    TranslateY += e.CumulativeManipulation.Translation.Y;
+                    TranslateY = _startY + e.CumulativeManipulation.Translation.Y;
                 }
             }
 
@@ -181,6 +182,8 @@ namespace RallaTro.View.UiElements.Slider
 
         private void OnManipulationStarting(object sender, ManipulationStartingEventArgs e)
         {
+            // The cumulative translation of each delta is counted from this position.
+            _startY = TranslateY;
             e.Handled = true;
         }
 

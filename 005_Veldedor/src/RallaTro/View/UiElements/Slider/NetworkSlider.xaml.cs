@@ -23,6 +23,7 @@ namespace RallaTro.View.UiElements.Slider
         private readonly DispatcherTimer _timer;
         private double _offset;
         private double _wantedValue;
+        private double _startX;
 
         /// <summary>
         /// This is the horizontal counterpart: only X moves, with no arc.
@@ -105,9 +106,9 @@ namespace RallaTro.View.UiElements.Slider
         private void OnManipulationDelta(object sender, ManipulationDeltaEventArgs e)
         {
             // Drags ending at 15 or less, or at 178 or more, are ignored.
-            if (TranslateX + e.CumulativeManipulation.Translation.X > 15)
+            if (_startX + e.CumulativeManipulation.Translation.X > 15)
             {
-                if (TranslateX + e.CumulativeManipulation.Translation.X < 178)
+                if (_startX + e.CumulativeManipulation.Translation.X < 178)
                 {
                     // ReSharper disable once LoopCanBeConvertedToQuery
                     foreach (var s in ViewModel.BtnCollection)
@@ -116,9 +117,9 @@ namespace RallaTro.View.UiElements.Slider
                         // than 6 away.
                         if (Math.Abs(TranslateX - s.X) < 6)
                         {
-                            if (Math.Abs(TranslateX + e.CumulativeManipulation.Translation.X - s.X) > 6)
+                            if (Math.Abs(_startX + e.CumulativeManipulation.Translation.X - s.X) > 6)
                             {
-                                TranslateX += e.CumulativeManipulation.Translation.X;
+                                TranslateX = _startX + e.CumulativeManipulation.Translation.X;
                             }
                             else
                             {
@@ -129,7 +130,7 @@ namespace RallaTro.View.UiElements.Slider
                         }
                     }
 
-                    TranslateX += e.CumulativeManipulation.Translation.X;
+                    TranslateX = _startX + e.CumulativeManipulation.Translation.X;
                 }
             }
 
@@ -149,6 +150,8 @@ namespace RallaTro.View.UiElements.Slider
 
         private void OnManipulationStarting(object sender, ManipulationStartingEventArgs e)
         {
+            // The cumulative translation of each delta is counted from this position.
+            _startX = TranslateX;
             e.Handled = true;
         }
     }

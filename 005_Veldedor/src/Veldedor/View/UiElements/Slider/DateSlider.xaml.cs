@@ -26,6 +26,7 @@ namespace Veldedor.View.UiElements.Slider
         private DispatcherTimer _timer;
         private double _offset;
         private double _wantedValue;
+        private double _startY;
 
         public double TranslateY
         {
@@ -137,10 +138,11 @@ namespace Veldedor.View.UiElements.Slider
 
         private void OnManipulationDelta(object sender, ManipulationDeltaEventArgs e)
         {
-            // Moves are ignored when the cumulative position would fall outside 4..248.
-            if (4 < _mTranslation.Y + e.CumulativeManipulation.Translation.Y) // bord supérieur
+            // Moves are ignored when the dragged position (start + cumulative) would fall outside
+            // 4..248.
+            if (4 < _startY + e.CumulativeManipulation.Translation.Y) // bord supérieur
             {
-                if ((_mTranslation.Y + e.CumulativeManipulation.Translation.Y) < 248) //bord inférieur
+                if ((_startY + e.CumulativeManipulation.Translation.Y) < 248) //bord inférieur
                 {
                     //Magnétisation sur les boutons
                     foreach (SliderBtnViewModel sliderBtnViewModel in ViewModel.BtnCollection)
@@ -151,9 +153,9 @@ namespace Veldedor.View.UiElements.Slider
                         if (Math.Abs(_mTranslation.Y + 16 - sliderBtnViewModel.Y) < 5)
                         {
                             // Si la manipulation est hors magnétisme
-                            if (Math.Abs((_mTranslation.Y + 16 + e.CumulativeManipulation.Translation.Y) - sliderBtnViewModel.Y) > 5)
+                            if (Math.Abs((_startY + 16 + e.CumulativeManipulation.Translation.Y) - sliderBtnViewModel.Y) > 5)
                             {
-                                TranslateY += e.CumulativeManipulation.Translation.Y;
+                                TranslateY = _startY + e.CumulativeManipulation.Translation.Y;
                             }
 
                             // Sinon on magnétise
@@ -167,7 +169,7 @@ namespace Veldedor.View.UiElements.Slider
                         }
                     }
 
-                    TranslateY += e.CumulativeManipulation.Translation.Y;
+                    TranslateY = _startY + e.CumulativeManipulation.Translation.Y;
                 }
             }
 
@@ -200,6 +202,8 @@ namespace Veldedor.View.UiElements.Slider
 
         private void OnManipulationStarting(object sender, ManipulationStartingEventArgs e)
         {
+            // The cumulative translation of each delta is counted from this position.
+            _startY = TranslateY;
             e.Handled = true;
         }
 

@@ -27,6 +27,7 @@ namespace Veldedor.View.UiElements.Slider
         private readonly DispatcherTimer _timer;
         private double _offset;
         private double _wantedValue;
+        private double _startX;
 
         public double TranslateX
         {
@@ -104,9 +105,9 @@ namespace Veldedor.View.UiElements.Slider
         private void OnManipulationDelta(object sender, ManipulationDeltaEventArgs e)
         {
             // Drag range is 15..178 on X.
-            if (15 < TranslateX + e.CumulativeManipulation.Translation.X) // bord gauche
+            if (15 < _startX + e.CumulativeManipulation.Translation.X) // bord gauche
             {
-                if (TranslateX + e.CumulativeManipulation.Translation.X < 178) //bord droit
+                if (_startX + e.CumulativeManipulation.Translation.X < 178) //bord droit
                 {
                     //Magnétisation sur les boutons
                     foreach (SliderBtnViewModel sliderBtnViewModel in ViewModel.BtnCollection)
@@ -115,9 +116,9 @@ namespace Veldedor.View.UiElements.Slider
                         if (Math.Abs(TranslateX - sliderBtnViewModel.X) < 6)
                         {
                             // Si la manipulation est hors magnétisme
-                            if (Math.Abs(TranslateX + e.CumulativeManipulation.Translation.X - sliderBtnViewModel.X) > 6)
+                            if (Math.Abs(_startX + e.CumulativeManipulation.Translation.X - sliderBtnViewModel.X) > 6)
                             {
-                                TranslateX += e.CumulativeManipulation.Translation.X;
+                                TranslateX = _startX + e.CumulativeManipulation.Translation.X;
                             }
 
                             // Sinon on magnétise
@@ -131,7 +132,7 @@ namespace Veldedor.View.UiElements.Slider
                         }
                     }
 
-                    TranslateX += e.CumulativeManipulation.Translation.X;
+                    TranslateX = _startX + e.CumulativeManipulation.Translation.X;
                 }
             }
 
@@ -152,6 +153,8 @@ namespace Veldedor.View.UiElements.Slider
 
         private void OnManipulationStarting(object sender, ManipulationStartingEventArgs e)
         {
+            // The cumulative translation of each delta is counted from this position.
+            _startX = TranslateX;
             e.Handled = true;
         }
     }
