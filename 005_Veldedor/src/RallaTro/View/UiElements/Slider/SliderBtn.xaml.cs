@@ -33,14 +33,16 @@ namespace RallaTro.View.UiElements.Slider
 
         private void OnUnloaded(object sender, RoutedEventArgs e)
         {
-            Dispose();
+            // Released only once the item of this button has left (an ItemsControl disconnects the
+            // DataContext before Unloaded): a button unloaded with its view model can come back.
+            if (ViewModel == null) Dispose();
         }
 
         public void Dispose()
         {
             Unloaded -= OnUnloaded;
             
-            // On the finalizer thread CheckAccess is false, so there only the Unloaded handler is
+            // Off the UI thread CheckAccess is false, so there only the Unloaded handler is
             // removed.
             if (Dispatcher.CheckAccess())
             {
@@ -60,7 +62,7 @@ namespace RallaTro.View.UiElements.Slider
         // ReSharper disable once TooManyDeclarations
         ~SliderBtn()
         {
-            Dispose();
+            if (Dispatcher.CheckAccess()) Dispose();
         }
     }
 }

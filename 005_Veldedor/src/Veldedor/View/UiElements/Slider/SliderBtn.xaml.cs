@@ -38,7 +38,9 @@ namespace Veldedor.View.UiElements.Slider
 
         void OnUnloaded(object sender, RoutedEventArgs e)
         {
-            Dispose();
+            // Released only once the item of this button has left (an ItemsControl disconnects the
+            // DataContext before Unloaded): a button unloaded with its view model can come back.
+            if (ViewModel == null) Dispose();
         }
 
         #region IDisposable Members
@@ -47,8 +49,8 @@ namespace Veldedor.View.UiElements.Slider
         {
             Unloaded -= OnUnloaded;
 
-            // Only the dispatcher thread may touch MainLayout. A call from the finalizer thread
-            // does nothing.
+            // Only the dispatcher thread may touch MainLayout. A call from another thread does
+            // nothing more.
             if(Dispatcher.CheckAccess())
             {
                 Dispatcher.Invoke(new Action(() =>
@@ -71,7 +73,7 @@ namespace Veldedor.View.UiElements.Slider
         /// </summary>
         ~SliderBtn()
         {
-            Dispose();
+            if (Dispatcher.CheckAccess()) Dispose();
         }
     }
 }
