@@ -79,6 +79,8 @@ namespace RallaTro.View.UiElements.Slider
 
         private void OnLoaded(object sender, RoutedEventArgs e)
         {
+            // Loaded can fire again: the handler is taken off first so it is hooked once.
+            ViewModel.DateChanged -= ViewModelOnDateChanged;
             ViewModel.DateChanged += ViewModelOnDateChanged;
 
             Dispatcher.BeginInvoke(DispatcherPriority.Loaded, new Action(() =>

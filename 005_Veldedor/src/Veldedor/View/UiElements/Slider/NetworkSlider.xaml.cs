@@ -79,6 +79,8 @@ namespace Veldedor.View.UiElements.Slider
             // The designer has no view model, so wiring is skipped there.
             if (DesignerProperties.GetIsInDesignMode(this)) return;
 
+            // Loaded can fire again: the handler is taken off first so it is hooked once.
+            ViewModel.DateChanged -= ViewModelOnDateChanged;
             ViewModel.DateChanged += ViewModelOnDateChanged;
 
             Dispatcher.BeginInvoke(DispatcherPriority.Loaded, new Action(() =>
