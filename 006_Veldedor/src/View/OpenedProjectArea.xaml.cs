@@ -174,13 +174,13 @@ namespace Veldedor.View
             // Panning is allowed only while the scaled image edge stays outside the 380-unit clip
             // circle. Example: width 400 at scale 1.5 gives (600 − 380) / 2 = 110, so |X| must
             // stay below about 73.3.
-            if (Math.Abs(_translate.X + e.CumulativeManipulation.Translation.X)*_scale.ScaleX < (Image.ActualWidth*_scale.ScaleX- 380) / 2)
+            if (Math.Abs(_translate.X + e.DeltaManipulation.Translation.X)*_scale.ScaleX < (Image.ActualWidth*_scale.ScaleX- 380) / 2)
             {
-                _translate.X += e.CumulativeManipulation.Translation.X;
+                _translate.X += e.DeltaManipulation.Translation.X;
             }
-            if (Math.Abs(_translate.Y + e.CumulativeManipulation.Translation.Y) * _scale.ScaleY < (Image.ActualHeight * _scale.ScaleY - 380)/2)
+            if (Math.Abs(_translate.Y + e.DeltaManipulation.Translation.Y) * _scale.ScaleY < (Image.ActualHeight * _scale.ScaleY - 380)/2)
             {
-                _translate.Y += e.CumulativeManipulation.Translation.Y;
+                _translate.Y += e.DeltaManipulation.Translation.Y;
             }
             
             // A zoom step is applied only if the resulting scale on at least one axis lands in

@@ -199,15 +199,15 @@ namespace RallaTro.View
             // A pan is kept only while the scaled offset stays within half the scaled image's
             // excess over 380. Example: width 1000 at scale 1.5 gives a limit of (1500-380)/2 =
             // 560, so |X| must stay under about 373.
-            if (Math.Abs(_translate.X + e.CumulativeManipulation.Translation.X) * _scale.ScaleX <
+            if (Math.Abs(_translate.X + e.DeltaManipulation.Translation.X) * _scale.ScaleX <
                 (Image.ActualWidth * _scale.ScaleX - 380) / 2)
             {
-                _translate.X += e.CumulativeManipulation.Translation.X;
+                _translate.X += e.DeltaManipulation.Translation.X;
             }
-            if (Math.Abs(_translate.Y + e.CumulativeManipulation.Translation.Y) * _scale.ScaleY <
+            if (Math.Abs(_translate.Y + e.DeltaManipulation.Translation.Y) * _scale.ScaleY <
                 (Image.ActualHeight * _scale.ScaleY - 380) / 2)
             {
-                _translate.Y += e.CumulativeManipulation.Translation.Y;
+                _translate.Y += e.DeltaManipulation.Translation.Y;
             }
             // A zoom step is applied only if the resulting scale stays within 1.01 to 2.0 on at
             // least one axis.

@@ -175,18 +175,18 @@ namespace Veldedor.View
         {
             // Panning is accepted only while the shifted image still covers the 380-unit clip
             // circle. For a width of 1000 at scale 1.5, the limit is (1500 - 380) / 2 = 560
-            // scaled, so |X| must stay under about 373.3. Cumulative translation is added, so a
-            // pan past the limit is dropped whole, not clamped.
-            if (Math.Abs(_translate.X + e.CumulativeManipulation.Translation.X) * _scale.ScaleX <
+            // scaled, so |X| must stay under about 373.3. Each delta's translation is added, so a
+            // step past the limit is dropped whole, not clamped.
+            if (Math.Abs(_translate.X + e.DeltaManipulation.Translation.X) * _scale.ScaleX <
                 (Image.ActualWidth * _scale.ScaleX - 380d) / 2d)
             {
-                _translate.X += e.CumulativeManipulation.Translation.X;
+                _translate.X += e.DeltaManipulation.Translation.X;
             }
 
-            if (Math.Abs(_translate.Y + e.CumulativeManipulation.Translation.Y) * _scale.ScaleY <
+            if (Math.Abs(_translate.Y + e.DeltaManipulation.Translation.Y) * _scale.ScaleY <
                 (Image.ActualHeight * _scale.ScaleY - 380d) / 2d)
             {
-                _translate.Y += e.CumulativeManipulation.Translation.Y;
+                _translate.Y += e.DeltaManipulation.Translation.Y;
             }
 
             // Zoom is limited to the range 1.01 to 2 on either axis. A pinch that would leave both
