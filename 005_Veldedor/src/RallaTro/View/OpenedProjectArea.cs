@@ -105,8 +105,7 @@ namespace RallaTro.View
             _translate = null;
             _mTranslation = null;
 
-            // UI teardown runs only on the dispatcher thread; from any other thread, such as the
-            // finalizer's, only the fields above are cleared.
+            // UI teardown runs only on the dispatcher thread; the finalizer calls Free only there.
             if (Dispatcher.CheckAccess())
             {
                 Dispatcher.Invoke(() =>
@@ -187,7 +186,7 @@ namespace RallaTro.View
 
         ~OpenedProjectArea()
         {
-            Free();
+            if (Dispatcher.CheckAccess()) Free();
         }
 
         #endregion
