@@ -53,6 +53,7 @@ namespace Veldedor.View
             _transformGroup.Children.Add(_scale);
 
             Loaded += OnLoaded;
+            Unloaded += OnUnloaded;
 
             // Inialisations
             var transforms = new TransformGroup();
@@ -68,10 +69,15 @@ namespace Veldedor.View
             if (DesignerProperties.GetIsInDesignMode (this))
                 return;
 
-            // Loaded can fire again after the control is reloaded, adding the handlers again,
-            // while Release removes only one subscription of each.
+            // Loaded can fire again after the control is reloaded; OnUnloaded releases these
+            // handlers, so each load holds one subscription of each.
             ViewModel.ResetEvent += Reset;
             ViewModel.TouchEvent += OnOpen;
+        }
+
+        private void OnUnloaded(object sender, RoutedEventArgs routedEventArgs)
+        {
+            if (ViewModel != null) Release();
         }
 
         private void OnOpen(object sender, EventArgs e)

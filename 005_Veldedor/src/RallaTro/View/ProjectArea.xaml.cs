@@ -34,6 +34,7 @@ namespace RallaTro.View
             _transformGroup.Children.Add(_scale);
 
             this.Loaded += OnLoaded;
+            this.Unloaded += OnUnloaded;
 
             var mTransformGroup = new TransformGroup {Children = {_mTranslation}};
 
@@ -46,12 +47,18 @@ namespace RallaTro.View
 
         /// <summary>
         /// ViewModel comes from DataContext and must already be set at Loaded, or these
-        /// subscriptions throw. Release undoes them.
+        /// subscriptions throw. Release undoes them, on Unloaded too, so a control loaded again
+        /// holds one subscription of each.
         /// </summary>
         private void OnLoaded(object sender, RoutedEventArgs routedEventArgs)
         {
             ViewModel.ResetEvent += Reset;
             ViewModel.TouchEvent += OnOpen;
+        }
+
+        private void OnUnloaded(object sender, RoutedEventArgs routedEventArgs)
+        {
+            if (ViewModel != null) Release();
         }
 
         private void OnOpen(object sender, EventArgs e)

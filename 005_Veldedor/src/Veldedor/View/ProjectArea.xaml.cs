@@ -36,6 +36,7 @@ namespace Veldedor.View
             _transformGroup.Children.Add(_translate);
             _transformGroup.Children.Add(_scale);
             Loaded += OnLoaded;
+            Unloaded += OnUnloaded;
             RenderTransform = new TransformGroup { Children = { _mTranslation } };
             RenderTransformOrigin = new Point(0.5, 0.5);            
         }
@@ -48,6 +49,12 @@ namespace Veldedor.View
                 ViewModel.ResetEvent += Reset;
                 ViewModel.TouchEvent += OnOpen;
             }
+        }
+
+        // Undoes OnLoaded, so a control loaded again holds one subscription of each handler.
+        private void OnUnloaded(object sender, RoutedEventArgs routedEventArgs)
+        {
+            if (ViewModel != null) Release();
         }
 
         /// <summary>
