@@ -218,7 +218,7 @@ namespace RallaTro.View
                 if (e.DeltaManipulation.Scale.X < 1 || e.DeltaManipulation.Scale.Y < 1)
                 {
                     _translate.X *= e.DeltaManipulation.Scale.X * e.DeltaManipulation.Scale.X;
-                    _translate.Y *= e.DeltaManipulation.Scale.Y * e.DeltaManipulation.Scale.Y * e.DeltaManipulation.Scale.Y;
+                    _translate.Y *= e.DeltaManipulation.Scale.Y * e.DeltaManipulation.Scale.Y;
                 }
                 _scale.ScaleX *= e.DeltaManipulation.Scale.X;
                 _scale.ScaleY *= e.DeltaManipulation.Scale.Y;
