@@ -242,6 +242,10 @@ namespace Veldedor.View
                     {
                         _manipulatedId = 1;
                     }
+                    else
+                    {
+                        _manipulatedId = 3;
+                    }
                 }
                 else if (sheetScreen != null && item != null)
                 {
