@@ -178,9 +178,8 @@ namespace Veldedor.View
 
                     if (pa != null)
                     {
-                        //Animation pour la fermeture des sheets
-                        AnimateOpacity(pa, 1, 0, 0.2, new QuarticEase { EasingMode = EasingMode.EaseInOut}, default(TimeSpan));
-                        MainLayout.Children.Remove(pa);
+                        //Animation pour la fermeture des sheets, retirees a la fin du fondu
+                        AnimateOpacity(pa, 1, 0, 0.2, new QuarticEase { EasingMode = EasingMode.EaseInOut}, default(TimeSpan), () => MainLayout.Children.Remove(pa));
                     }
 		        });
 			}
@@ -201,7 +200,7 @@ namespace Veldedor.View
 		}                
 
         //Animation du changement d'opacité
-        private void AnimateOpacity(FrameworkElement target, double from, double to, double duration, QuarticEase quarticEase, TimeSpan beginTime)
+        private void AnimateOpacity(FrameworkElement target, double from, double to, double duration, QuarticEase quarticEase, TimeSpan beginTime, Action completed = null)
         {
             // HoldEnd keeps the final opacity until the storyboard is stopped on completion.
             var changeOpac = new DoubleAnimation(from, to, TimeSpan.FromSeconds(duration), FillBehavior.HoldEnd)
@@ -231,6 +230,7 @@ namespace Veldedor.View
                     sb = null;
 
                     target.Opacity = to;
+                    completed?.Invoke();
                 });
             };
 

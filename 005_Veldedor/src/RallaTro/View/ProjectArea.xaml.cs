@@ -177,8 +177,8 @@ namespace RallaTro.View
                         double k2 = 0;
                         double c = 0.2;
                         QuarticEase quarticEase = new QuarticEase() { EasingMode = EasingMode.EaseInOut };
-                        AnimateOpacity(s, k, k2, c, quarticEase);
-                        MainLayout.Children.Remove(opa);
+                        // Removed when the fade ends, so the fade is seen.
+                        AnimateOpacity(s, k, k2, c, quarticEase, completed: () => MainLayout.Children.Remove(opa));
                     }
 
                 });
@@ -204,7 +204,7 @@ namespace RallaTro.View
         /// is stopped and the final value written straight to the property, so it stays set
         /// afterwards.
         /// </summary>
-        private void AnimateOpacity(FrameworkElement target, double @from, double to, double duration, QuarticEase quarticEase, TimeSpan beginTime = default(TimeSpan))
+        private void AnimateOpacity(FrameworkElement target, double @from, double to, double duration, QuarticEase quarticEase, TimeSpan beginTime = default(TimeSpan), Action completed = null)
         {
             var changeOpac = new DoubleAnimation(@from, to,
                TimeSpan.FromSeconds(duration), FillBehavior.HoldEnd)
@@ -229,6 +229,7 @@ namespace RallaTro.View
                     sb = null;
 
                     target.Opacity = to;
+                    completed?.Invoke();
                 });
             };
 

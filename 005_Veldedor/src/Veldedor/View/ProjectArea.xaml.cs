@@ -142,10 +142,9 @@ namespace Veldedor.View
 
                     // Nothing to fade or remove when no panel was opened.
                     if (openedProjectArea == null) return;
+                    // Removed when the 0.2 s fade ends, so the fade is seen.
                     AnimateOpacity(openedProjectArea, 1, 0, 0.2, new QuarticEase {EasingMode = EasingMode.EaseInOut},
-                        new TimeSpan());
-                    // Removed right after the fade starts, so the 0.2 s fade is not seen.
-                    MainLayout.Children.Remove(openedProjectArea);
+                        new TimeSpan(), () => MainLayout.Children.Remove(openedProjectArea));
                 }));
 
             AnimateTranslation(translateFrom, _mTranslation, 1, new QuarticEase {EasingMode = EasingMode.EaseInOut});
@@ -164,9 +163,9 @@ namespace Veldedor.View
 
         /// <summary>
         /// beginTime delays the start; the completion handler writes the end value as the local
-        /// Opacity so it stays after the storyboard stops.
+        /// Opacity so it stays after the storyboard stops, then runs completed if given.
         /// </summary>
-        private void AnimateOpacity(FrameworkElement target, double from, double to, double duration, QuarticEase quarticEase, TimeSpan beginTime)
+        private void AnimateOpacity(FrameworkElement target, double from, double to, double duration, QuarticEase quarticEase, TimeSpan beginTime, Action completed = null)
         {
             var changeOpac = new DoubleAnimation(from, to, TimeSpan.FromSeconds(duration), FillBehavior.HoldEnd) { EasingFunction = quarticEase, BeginTime = beginTime};
 
@@ -186,6 +185,7 @@ namespace Veldedor.View
                     }
                     sb = null;
                     target.Opacity = to;
+                    completed?.Invoke();
                 });
             };
             
