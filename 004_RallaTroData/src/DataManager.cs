@@ -163,7 +163,7 @@ namespace Veldedor.Data
                     {
                         //Remove the stored projects ( with their images ) that are part of the update
                         
-                        foreach (var project in _updatesResponse.Projects)
+                        foreach (var project in _updatesResponse.Projects ?? new List<Project>())
                         {
                             var projectToDelete = db.ProjectsDB.Include("Images").FirstOrDefault(p => p.Id == project.Id);
 
@@ -182,10 +182,10 @@ namespace Veldedor.Data
                         //Save the project zones if there are updates
                         if (_updatesResponse.ProjectZones != null)
                         {
-                            // Only projects attached to a zone are passed, so they are created
-                            // together with their new zone; projects with Zone 0 are handled by
-                            // SaveProjects.
-                            SaveProjectZones(db, _updatesResponse.ProjectZones, _updatesResponse.Projects.Where(p => p.Zone != 0).ToList());
+                            // Only projects attached to a zone and not deleted are passed, so they
+                            // are created together with their new zone; projects with Zone 0 are
+                            // handled by SaveProjects.
+                            SaveProjectZones(db, _updatesResponse.ProjectZones, (_updatesResponse.Projects ?? new List<Project>()).Where(p => p.Zone != 0 && !p.Deleted).ToList());
                         }
 
                         //Save the projects transport if there are updates
@@ -234,8 +234,9 @@ namespace Veldedor.Data
                         databaseContext.ProjectZonesDB.FirstOrDefault(pz => pz.Id == project.Zone);
 
                     // If the zone is neither in the database nor in this update, the project is
-                    // silently dropped; a project marked deleted is not added back.
-                    if (!project.Deleted)
+                    // silently dropped; a project marked deleted is not added back. A zone of this
+                    // update already holds its projects (the stored one found here is removed).
+                    if (!project.Deleted && _updatesResponse.ProjectZones?.Any(pz => pz.Id == project.Zone) != true)
                         projectZoneToModify?.Projects.Add(CopyProjectDb(project));
                 }
 
@@ -270,7 +271,9 @@ namespace Veldedor.Data
                 ImageId = zoneAnru.Image
             };
 
-            // Only the ANRU image is queued here; the OIN images are not queued for download.
+            // The OIN map and image and the ANRU image are queued for download.
+            _imagesIdToDownload.Add(GetImageResponseInfo(zoneOin.ImageMap));
+            _imagesIdToDownload.Add(GetImageResponseInfo(zoneOin.Image));
             _imagesIdToDownload.Add(GetImageResponseInfo(zoneAnru.Image));
 
             databaseContext.ANRUAreaDB.Add(zoneANRUDb);
@@ -384,8 +387,8 @@ namespace Veldedor.Data
                     {
                         var projectZoneDbAdded = CopyProjectZoneInDb(projectZoneDb,
                             projects.Where(p => p.Zone == projectZoneDb.Id).ToList());
-                        // Snapshotted projects are added next to the ones from the update; a
-                        // project present in both lists is added twice with the same id.
+                        // Snapshotted projects are added next to the ones from the update, which
+                        // were removed at the start of SaveUpdate and so are not in the snapshot.
                         projectZoneDbAdded.Projects.AddRange(projectsTemp);
 
                         // Images of the carried-over projects are queued for download again

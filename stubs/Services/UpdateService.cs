@@ -32,14 +32,14 @@ namespace Services
             return Path.Combine(host.DataFolder, "images", Path.GetFileName(name));
         }
 
-        /// <summary>What changed after the client's timestamp; the ANRU/OIN areas are always sent.</summary>
+        /// <summary>What changed after the client's timestamp; the ANRU/OIN areas are always sent, a list update.json lacks never.</summary>
         private static JsonObject Update(ServiceHost host, HttpListenerRequest request)
         {
             if (host.ApiKey == null || request.Headers["api-key"] != host.ApiKey)
                 return new JsonObject { ["Success"] = false };
             var timestamp = long.Parse(ServiceHost.ReadForm(request, "timestamp") ?? "0");
             var data = JsonNode.Parse(File.ReadAllText(Path.Combine(host.DataFolder, "update.json"))).AsObject();
-            var items = Lists.SelectMany(l => data[l].AsArray()).Append(data["zoneOIN"]).Append(data["zoneANRU"]).ToList();
+            var items = Lists.Where(data.ContainsKey).SelectMany(l => data[l].AsArray()).Append(data["zoneOIN"]).Append(data["zoneANRU"]).ToList();
             var answer = new JsonObject
             {
                 ["Success"] = true,
@@ -48,7 +48,7 @@ namespace Services
                 ["zoneOIN"] = data["zoneOIN"].DeepClone(),
                 ["zoneANRU"] = data["zoneANRU"].DeepClone()
             };
-            foreach (var list in Lists)
+            foreach (var list in Lists.Where(data.ContainsKey))
                 answer[list] = new JsonArray(data[list].AsArray().Where(i => (long)i["Modified"] > timestamp).Select(i => i.DeepClone()).ToArray());
             return answer;
         }

@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Linq;
+using System.Text.Json.Nodes;
 using System.Threading.Tasks;
 using Services;
 using Veldedor.Data;
@@ -57,7 +58,7 @@ namespace Veldedor.Tests
             Assert.StartsWith("Programme de rénovation", repo.GetAnruDescription());
             Assert.StartsWith("Opération d'intérêt national", repo.GetOinDescription());
             Assert.Equal(3001, repo.GetAnruImage());
-            foreach (var id in new[] { 101, 111, 112, 211, 1001, 1005, 2001, 2002, 3001 })
+            foreach (var id in new[] { 101, 111, 112, 211, 1001, 1005, 2001, 2002, 3001, 3002, 3003 })
                 Assert.Equal(File.ReadAllBytes(Path.Combine(_folder, "images", id + ".png")), File.ReadAllBytes(ImageManager.GetImagePath(id)));
 
             Assert.False((await Check()).HasUpdates());
@@ -84,6 +85,48 @@ namespace Veldedor.Tests
             Assert.Empty(zones[1].Projects);
             Assert.False(File.Exists(ImageManager.GetImagePath(1003)));
             Assert.True(File.Exists(ImageManager.GetImagePath(1001)));
+        }
+
+        [Theory]
+        [InlineData(false)]
+        [InlineData(true)]
+        public async Task A_zone_resent_with_one_of_its_projects_changed_or_deleted_keeps_each_project_once(bool deleted)
+        {
+            Start();
+            await (await Check()).InstallUpdates();
+            var update = Path.Combine(_folder, "update.json");
+            File.WriteAllText(update, File.ReadAllText(update)
+                .Replace("\"Modified\": 1700000000, \"Id\": 1, \"Deleted\": false, \"Name\": \"Centre-ville\"", "\"Modified\": 1700000100, \"Id\": 1, \"Deleted\": false, \"Name\": \"Centre\"")
+                .Replace("\"Modified\": 1700000000, \"Id\": 1, \"Zone\": 1, \"Deleted\": false, \"Name\": \"Square Fourier\"",
+                    "\"Modified\": 1700000100, \"Id\": 1, \"Zone\": 1, \"Deleted\": " + (deleted ? "true" : "false") + ", \"Name\": \"Square Joseph Fourier\""));
+
+            await (await Check()).InstallUpdates();
+
+            var zone = new ProjectZoneRepositories().GetAllProjects().Single(z => z.Id == 1);
+            Assert.Equal("Centre", zone.Name);
+            Assert.Equal(deleted ? new[] { "Pôle gare" } : new[] { "Pôle gare", "Square Joseph Fourier" }, zone.Projects.Select(p => p.Name).OrderBy(n => n));
+            Assert.Equal(!deleted, File.Exists(ImageManager.GetImagePath(1001)));
+        }
+
+        [Fact]
+        public async Task An_update_without_a_project_list_is_applied()
+        {
+            Start();
+            await (await Check()).InstallUpdates();
+            var update = Path.Combine(_folder, "update.json");
+            var data = JsonNode.Parse(File.ReadAllText(update)).AsObject();
+            data.Remove("Projects");
+            data["ProjectZones"][2]["Modified"] = 1700000100;
+            data["ProjectZones"][2]["Name"] = "Plateau";
+            File.WriteAllText(update, data.ToJsonString());
+
+            await (await Check()).InstallUpdates();
+
+            var repo = new ProjectZoneRepositories();
+            var zone = repo.GetAllProjects().Single(z => z.Id == 3);
+            Assert.Equal("Plateau", zone.Name);
+            Assert.Equal(4, zone.Projects.Single().Id);
+            Assert.Equal(5, repo.GetAreaLessProject().Single().Id);
         }
 
         [Fact]
