@@ -340,7 +340,8 @@ namespace Veldedor.Data
                 else
                 {
                     // Child rows are removed explicitly before the zone itself so that cascade
-                    // rules do not decide what remains.
+                    // rules do not decide what remains; their image ids are kept first.
+                    var zoneImagesTemp = projectZoneToModify.ImagesInformation.Select(i => i.Id).Concat(projectZoneToModify.Timelines.Select(t => t.ImageId)).ToList();
                     databaseContext.TimelinesDB.RemoveRange(projectZoneToModify.Timelines);
                     databaseContext.ImagesDB.RemoveRange(projectZoneToModify.ImagesInformation);
 
@@ -410,10 +411,8 @@ namespace Veldedor.Data
                         {
                             _imagesToDelete.AddRange(projectDeleted.Images.Select(i => i.Id));
                         }
-                        // The deleted zone's images come from the update payload, not from the
-                        // stored zone.
-                        _imagesToDelete.AddRange(projectZoneDb.InformationImages);
-                        _imagesToDelete.AddRange(projectZoneDb.Timelines.Select(t => t.Image));
+                        // The deleted zone's images are those of the stored zone.
+                        _imagesToDelete.AddRange(zoneImagesTemp);
                     }
                 }
             }
