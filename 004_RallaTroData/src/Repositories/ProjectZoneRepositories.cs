@@ -46,5 +46,11 @@ namespace Veldedor.Data.Repositories
             using (var db = new DatabaseContext())
                 return db.ANRUAreaDB.Select(a => a.ImageId).FirstOrDefault();
         }
+
+        public int GetOinImage()
+        {
+            using (var db = new DatabaseContext())
+                return db.OINAreaDB.Select(a => a.ImageId).FirstOrDefault();
+        }
     }
 }

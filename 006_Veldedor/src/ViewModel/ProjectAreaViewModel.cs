@@ -486,7 +486,7 @@ namespace Veldedor.ViewModel
             {
                 var repo = new ProjectZoneRepositories();
                 var description = repo.GetOinDescription();
-                var uri = ImageManager.GetImagePath(repo.GetAnruImage());
+                var uri = ImageManager.GetImagePath(repo.GetOinImage());
 
                 sheetTabViewModels.Add(new SheetTabViewModel { ButtonType = EPoiPicto.OIN });
                 AssociatedSheet.OinScreen = new InfoScreenViewModel

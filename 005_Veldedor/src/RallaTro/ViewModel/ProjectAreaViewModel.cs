@@ -514,7 +514,7 @@ namespace RallaTro.ViewModel
             {
                 ProjectZoneRepositories dbManager = new ProjectZoneRepositories();
                 string info = dbManager.GetOinDescription();
-                string infoImageUrl = ImageManager.GetImagePath(dbManager.GetAnruImage());
+                string infoImageUrl = ImageManager.GetImagePath(dbManager.GetOinImage());
 
                 btnCollection.Add(new SheetTabViewModel
                 {
