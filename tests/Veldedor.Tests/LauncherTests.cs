@@ -70,6 +70,39 @@ namespace Veldedor.Tests
             await nothingNew.Task.WaitAsync(Wait, TestContext.Current.CancellationToken);
         }
 
+        /// <summary>
+        /// First start, the database has no tables yet: the check throws, at Init and again in the install that
+        /// Install starts. Each time the server error shows with its choices, loading stops, and Continue ends.
+        /// </summary>
+        [Fact]
+        public async Task A_check_that_throws_at_init_or_install_shows_the_server_error_and_continue_ends()
+        {
+            _host = TestServices.StartWithDatabase(_folder, Key);
+            ConfigurationManager.AppSettings["ConnectionTestUrl"] = _host.BaseUrl;
+            ConfigurationManager.AppSettings["AuthenticationKey"] = Key;
+            AppDomain.CurrentDomain.SetData("DataDirectory", Directory.CreateDirectory(Path.Combine(_folder, "premier")).FullName);
+
+            var ended = new TaskCompletionSource();
+            var viewModel = Launch(ended);
+            for (var i = 0; i < Wait.TotalMilliseconds / 100 && viewModel.ValidateLabel == null; i++) await Task.Delay(100, TestContext.Current.CancellationToken);
+            await Task.Delay(1000, TestContext.Current.CancellationToken); // what Init does after the check
+            Assert.Equal(Text("ServerError"), viewModel.InformationState);
+            Assert.Equal(Text("ContinueLabelLauncher"), viewModel.SkipLabel);
+            Assert.False(viewModel.IsLoading);
+            Assert.False(ended.Task.IsCompleted);
+
+            var states = new List<string>();
+            viewModel.PropertyChanged += (s, e) => { if (e.PropertyName == "InformationState") states.Add(viewModel.InformationState); };
+            viewModel.ValidateUpdateCommand.Execute(null);
+            for (var i = 0; i < Wait.TotalMilliseconds / 100 && viewModel.IsLoading; i++) await Task.Delay(100, TestContext.Current.CancellationToken);
+            Assert.False(viewModel.IsLoading);
+            Assert.Equal(new[] { Text("DownloadingUpdates"), Text("ServerError") }, states);
+            Assert.False(ended.Task.IsCompleted);
+
+            viewModel.CancelUpdateCommand.Execute(null);
+            Assert.True(ended.Task.IsCompleted);
+        }
+
         [Fact]
         public void No_connection_offers_retry_which_checks_again_and_skip_ends()
         {

@@ -1,3 +1,4 @@
+using System;
 using System.ComponentModel;
 using System.Configuration;
 using System.Runtime.CompilerServices;
@@ -176,8 +177,8 @@ namespace Veldedor.Core.ViewModel
             }
 
             // Reached only after the connected branch; runs OnUpdateEnded once the check finds
-            // nothing to install.
-            if (updates != null && !_dataManager.HasUpdates())
+            // nothing to install. A check that threw has no answer: its server-error choice stays.
+            if (updates != null && !updates.IsFaulted && !_dataManager.HasUpdates())
             {
                 OnUpdateEnded.Execute(null);
             }
@@ -201,8 +202,20 @@ namespace Veldedor.Core.ViewModel
             IsLoading = true;
 
             this._dataManager = new DataManager(ConfigurationManager.AppSettings["AuthenticationKey"]);
-            await this._dataManager.CheckUpdate();
-            await this._dataManager.InstallUpdates();
+            try
+            {
+                await this._dataManager.CheckUpdate();
+                await this._dataManager.InstallUpdates();
+            }
+            catch (Exception)
+            {
+                // A check or install that fails (e.g. the network drops) shows the server error
+                // again: Install retries, Continue skips.
+                IsLoading = false;
+                InformationState = Resources.ServerError;
+                SkipLabel = Resources.ContinueLabelLauncher;
+                return;
+            }
 
             IsLoading = false;
             // Runs only after both awaits finish; if either throws, this line is never reached.

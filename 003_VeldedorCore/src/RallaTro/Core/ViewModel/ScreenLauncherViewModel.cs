@@ -178,10 +178,22 @@ namespace RallaTro.Core.ViewModel
         {
             IsLoading = true;
             _dataManager = new DataManager(ConfigurationManager.AppSettings["AuthenticationKey"]);
-            // check if updates are avalaible
-            await _dataManager.CheckUpdate();
-            // OnUpdateEnded fires only after both the check and the install have completed.
-            await _dataManager.InstallUpdates();
+            try
+            {
+                // check if updates are avalaible
+                await _dataManager.CheckUpdate();
+                // OnUpdateEnded fires only after both the check and the install have completed.
+                await _dataManager.InstallUpdates();
+            }
+            catch (Exception)
+            {
+                // A check or install that fails (e.g. the network drops) shows the server error
+                // again: Install retries, Continue skips.
+                IsLoading = false;
+                InformationState = Resources.ServerError;
+                SkipLabel = Resources.ContinueLabelLauncher;
+                return;
+            }
             IsLoading = false;
             OnUpdateEnded.Execute(null);
         }
