@@ -221,9 +221,11 @@ namespace Veldedor.Core.Helpers
 
             // This looks only two logical levels deep, matching refObj against direct children and
             // grandchildren with Equals.
-            return LogicalTreeHelper.GetChildren(depObj).Cast<object>().Any(child => LogicalTreeHelper.GetChildren((FrameworkElement) child)
+            // A child that is not a DependencyObject (e.g. string content) has no children.
+            return LogicalTreeHelper.GetChildren(depObj).Cast<object>().Any(child => Equals(refObj, child)
+                || child is DependencyObject && LogicalTreeHelper.GetChildren((DependencyObject) child)
                 .Cast<object>()
-                .Any(subChild => Equals(refObj, child) || Equals(refObj, subChild)));
+                .Any(subChild => Equals(refObj, subChild)));
         }
     }
 }
