@@ -26,9 +26,10 @@ namespace Veldedor.Core.Helpers
         }
 
         /// <summary>
-        /// Private so that only the shared instance exists.
+        /// Public so that XAML can create it as a markup extension; ProvideValue then hands back
+        /// the shared instance.
         /// </summary>
-        private EModeToPathConverter()
+        public EModeToPathConverter()
         {
         }
 
@@ -38,8 +39,8 @@ namespace Veldedor.Core.Helpers
 
         public override object ProvideValue(IServiceProvider serviceProvider)
         {
-            // Returns the shared instance itself whenever it is used as a markup extension.
-            return this;
+            // Returns the shared instance whenever it is used as a markup extension.
+            return _instance;
         }
 
         #endregion
