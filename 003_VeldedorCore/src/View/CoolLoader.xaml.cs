@@ -54,6 +54,9 @@ namespace Veldedor.Core.View
             // 33 ms is about 30 ticks per second.
             this._timer.Interval = new TimeSpan(0, 0, 0, 0, 33);
             this._timer.Start();
+            // Stopped while out of the visual tree, so the dispatcher does not keep the control alive.
+            this.Loaded += (sender, args) => this._timer.Start();
+            this.Unloaded += (sender, args) => this._timer.Stop();
         }
 
         /// <summary>
