@@ -75,11 +75,12 @@ namespace RallaTro
                 }));
             }
 
-            launcher.Init();
-
             // Creates the database only when none exists; an existing one is never dropped or
             // migrated here.
             DataBaseHelper.Initialize(new CreateDatabaseIfNotExists<DatabaseContext>());
+
+            // The check reads the database, so it starts once the tables exist.
+            launcher.Init();
         }
 
         private static bool IsAppAlreadyRunning()

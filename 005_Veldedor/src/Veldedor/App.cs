@@ -56,7 +56,6 @@ namespace Veldedor
 
             MainWindow = swindow;
             MainWindow.Show();
-            swindow.Init();
 
             try
             {
@@ -67,6 +66,8 @@ namespace Veldedor
             {
                 LogManager.GetCurrentClassLogger().Error("Erreur initialisation DB - utilisation des données de test: " + ex.Message);
             }
+            // The check reads the database, so it starts once the tables exist.
+            swindow.Init();
         }
 
         private static bool IsAppAlreadyRunning()
