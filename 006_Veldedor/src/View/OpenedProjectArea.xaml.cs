@@ -87,8 +87,8 @@ namespace Veldedor.View
         public void Dispose()
         {
             Unloaded -= OnUnloaded;
-            // These are cleared before the thread check, so a call from another thread releases
-            // only these fields and returns.
+            // These are cleared before the thread check, so a call from the finalizer thread
+            // releases only these fields and returns.
             _scale = null;
             _translate = null;
             _mTranslation = null;
@@ -162,12 +162,11 @@ namespace Veldedor.View
         }
 
         /// <summary>
-        /// The finalizer runs off the UI thread, where Dispose would touch UI objects, so it calls
-        /// Dispose only on the UI thread.
+        /// The finalizer runs off the UI thread, so Dispose stops at the CheckAccess guard there.
         /// </summary>
         ~OpenedProjectArea()
         {
-            if (Dispatcher.CheckAccess()) Dispose();
+            Dispose();
         }
 
         private void OnManipulationDelta(object sender, ManipulationDeltaEventArgs e)

@@ -89,7 +89,7 @@ namespace Veldedor.View
 
         ~ProjectAreaSheet()
         {
-            if (Dispatcher.CheckAccess()) Dispose();
+            Dispose();
         }
     }
 }

@@ -721,8 +721,8 @@ namespace Veldedor.ViewModel
             OinInfoViewModel = new InfoAnruOinViewModel { Mode = EMode.OIN };
             OinInfoViewModel.Text = oinDescription;
 
-            // A zone's Id is its position in ProjectAreaCollection. OnAreaOpen finds a zone by
-            // its Id, as the dummy zones' Ids are not their positions.
+            // Here a zone's Id is its position in ProjectAreaCollection. OnAreaOpen still finds a
+            // zone by its Id, since the dummy zones' Ids are not their positions.
             int id = 0;
             ProjectAreaCollection = new ObservableCollection<ProjectAreaViewModel>();
             foreach (ProjectZoneDB projectZoneDb in projectZoneDbs)

@@ -85,7 +85,7 @@ namespace Veldedor.View
             _translate = null;
             _mTranslation = null;
 
-            // Element teardown runs only on the UI thread. When this is called from another
+            // Element teardown runs only on the UI thread. When this is called from the finalizer
             // thread, only the transform fields are dropped.
             if (Dispatcher.CheckAccess())
             {
@@ -151,12 +151,12 @@ namespace Veldedor.View
         }
 
         /// <summary>
-        /// The finalizer runs off the UI thread, where Dispose would touch UI objects, so it calls
-        /// Dispose only on the UI thread.
+        /// The finalizer runs off the UI thread, so it reaches only the field reset part of
+        /// Dispose.
         /// </summary>
         ~OpenedProjectArea()
         {
-            if (Dispatcher.CheckAccess()) Dispose();
+            Dispose();
         }
 
         public ProjectAreaViewModel ViewModel

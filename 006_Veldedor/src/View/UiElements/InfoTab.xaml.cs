@@ -75,7 +75,7 @@ namespace Veldedor.View.UiElements
 		/// </summary>
 		~InfoTab()
 		{
-			if (Dispatcher.CheckAccess()) Dispose();
+			Dispose();
 		}
 	}
 }

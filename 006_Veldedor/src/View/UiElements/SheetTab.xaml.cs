@@ -71,7 +71,7 @@ namespace Veldedor.View.UiElements
 		}
 		~SheetTab()
 		{
-			if (Dispatcher.CheckAccess()) Dispose();
+			Dispose();
 		}
 	}
 }

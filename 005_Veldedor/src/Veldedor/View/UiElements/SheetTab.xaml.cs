@@ -74,7 +74,7 @@ namespace Veldedor.View.UiElements
         /// </summary>
         ~SheetTab()
         {
-            if (Dispatcher.CheckAccess()) Dispose();
+            Dispose();
         }
     }
 }

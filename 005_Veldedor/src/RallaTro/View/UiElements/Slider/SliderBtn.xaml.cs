@@ -42,7 +42,7 @@ namespace RallaTro.View.UiElements.Slider
         {
             Unloaded -= OnUnloaded;
             
-            // Off the UI thread CheckAccess is false, so there only the Unloaded handler is
+            // On the finalizer thread CheckAccess is false, so there only the Unloaded handler is
             // removed.
             if (Dispatcher.CheckAccess())
             {
@@ -62,7 +62,7 @@ namespace RallaTro.View.UiElements.Slider
         // ReSharper disable once TooManyDeclarations
         ~SliderBtn()
         {
-            if (Dispatcher.CheckAccess()) Dispose();
+            Dispose();
         }
     }
 }

@@ -49,8 +49,8 @@ namespace Veldedor.View.UiElements.Slider
         {
             Unloaded -= OnUnloaded;
 
-            // Only the dispatcher thread may touch MainLayout. A call from another thread does
-            // nothing more.
+            // Only the dispatcher thread may touch MainLayout. A call from the finalizer thread
+            // does nothing.
             if(Dispatcher.CheckAccess())
             {
                 Dispatcher.Invoke(new Action(() =>
@@ -73,7 +73,7 @@ namespace Veldedor.View.UiElements.Slider
         /// </summary>
         ~SliderBtn()
         {
-            if (Dispatcher.CheckAccess()) Dispose();
+            Dispose();
         }
     }
 }
