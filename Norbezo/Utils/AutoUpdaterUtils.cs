@@ -43,10 +43,10 @@ namespace Norbezo.Utils
 
 
             // The check looks at the installed localPackage, as the update below does.
-            var r = await CheckUpdate(packageId, rootDirectory, updateUrl, localPackage);
+            var hasUpdate = await CheckUpdate(packageId, rootDirectory, updateUrl, localPackage);
             Console.WriteLine("hasUpdate");
-            Console.WriteLine(r);
-            if (!r)
+            Console.WriteLine(hasUpdate);
+            if (!hasUpdate)
             {
                 Console.WriteLine("Pas de mise a jour");
                 return;
@@ -144,17 +144,15 @@ namespace Norbezo.Utils
 
             Console.WriteLine("exe");
             Console.WriteLine(exe);
-            var shortCutTarget = exe;
-
             CreateShortCut(
                 Path.Combine(rootAppDirectory, packageId + ".lnk"),
-                shortCutTarget);
+                exe);
 
             if (additionnalShortcut.HasFlag(ShortcutLocation.Desktop))
             {
                 CreateShortCut(
                     new FileInfo(Environment.GetFolderPath(Environment.SpecialFolder.Desktop)) + "\\" + packageId + ".lnk",
-                    shortCutTarget);
+                    exe);
             }
 
             // The Start Menu shortcut is made only if the Bellabex subfolder already exists; it is
@@ -164,7 +162,7 @@ namespace Norbezo.Utils
             {
                 CreateShortCut(
                     new FileInfo(Environment.GetFolderPath(Environment.SpecialFolder.StartMenu)) + "\\Bellabex\\" + packageId + ".lnk",
-                    shortCutTarget);
+                    exe);
             }
 
         }

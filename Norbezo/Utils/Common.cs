@@ -16,12 +16,12 @@ namespace Norbezo.Utils
             }
 
             // Réglage PingHost, Google DNS par défaut
-            string googleDns = ConfigurationManager.AppSettings["PingHost"] ?? "8.8.8.8";
+            string pingHost = ConfigurationManager.AppSettings["PingHost"] ?? "8.8.8.8";
 
             using Ping myPing = new Ping();
             try
             {
-                var reply = myPing.Send(googleDns, 2000);
+                var reply = myPing.Send(pingHost, 2000);
 
                 if (reply.Status == IPStatus.Success)
                 {
