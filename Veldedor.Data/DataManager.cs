@@ -71,9 +71,8 @@ namespace Veldedor.Data
                 var response = _restClient.Execute<T>(request);
                 if (response.ErrorException != null)
                 {
-                    var twilioException = new ApplicationException("Error retrieving response.  Check inner details for more info.",
+                    throw new ApplicationException("Error retrieving response.  Check inner details for more info.",
                         response.ErrorException);
-                    throw twilioException;
                 }
 
                 return response.Data;
@@ -104,9 +103,8 @@ namespace Veldedor.Data
             var response = _restClient.Execute<T>(request);
             if (response.ErrorException != null)
             {
-                var twilioException = new ApplicationException("Error retrieving response. Check inner details for more info.",
+                throw new ApplicationException("Error retrieving response. Check inner details for more info.",
                     response.ErrorException);
-                throw twilioException;
             }
             return response.Data;
         }
@@ -114,9 +112,7 @@ namespace Veldedor.Data
 
         public async Task<ImageResponse> GetImageInfo(int idImage)
         {
-            ImageResponse imageResponse = null;
-            await Task.Run(() => imageResponse = GetImageResponseInfo(idImage));
-            return imageResponse;
+            return await Task.Run(() => GetImageResponseInfo(idImage));
         }
 
         private ImageResponse GetImageResponseInfo(int id)
@@ -319,21 +315,21 @@ namespace Veldedor.Data
 
         private void SaveProjectZones(DatabaseContext databaseContext, List<ProjectZone> projectZones, List<Project> projects)
         {
-            foreach (var projectZoneDb in projectZones)
+            foreach (var projectZone in projectZones)
             {
                 var projectZoneToModify = databaseContext.ProjectZonesDB.Include("Projects").Include("Projects.Images").Include("Timelines").Include("ImagesInformation")
-                    .FirstOrDefault(projectZone => projectZone.Id == projectZoneDb.Id);
+                    .FirstOrDefault(pz => pz.Id == projectZone.Id);
 
                 if (projectZoneToModify == null)
                 {
-                    if (!projectZoneDb.Deleted)
+                    if (!projectZone.Deleted)
                     {
-                        databaseContext.ProjectZonesDB.Add(CopyProjectZoneInDb(projectZoneDb,
-                            projects.Where(p => p.Zone == projectZoneDb.Id).ToList()));
+                        databaseContext.ProjectZonesDB.Add(CopyProjectZoneInDb(projectZone,
+                            projects.Where(p => p.Zone == projectZone.Id).ToList()));
 
                         //Save the information images
-                        _imagesIdToDownload.AddRange(projectZoneDb.InformationImages.Select(GetImageResponseInfo));
-                        _imagesIdToDownload.AddRange(projectZoneDb.Timelines.Select(timeline => GetImageResponseInfo(timeline.Image)));
+                        _imagesIdToDownload.AddRange(projectZone.InformationImages.Select(GetImageResponseInfo));
+                        _imagesIdToDownload.AddRange(projectZone.Timelines.Select(timeline => GetImageResponseInfo(timeline.Image)));
                     }
                 }
 
@@ -384,10 +380,10 @@ namespace Veldedor.Data
                     //remove the projectZone which have the same id before adding the projectZone in the database (with the same id). Be careful with the cascade removing 
                     databaseContext.ProjectZonesDB.Remove(projectZoneToModify);
 
-                    if (!projectZoneDb.Deleted)
+                    if (!projectZone.Deleted)
                     {
-                        var projectZoneDbAdded = CopyProjectZoneInDb(projectZoneDb,
-                            projects.Where(p => p.Zone == projectZoneDb.Id).ToList());
+                        var projectZoneDbAdded = CopyProjectZoneInDb(projectZone,
+                            projects.Where(p => p.Zone == projectZone.Id).ToList());
                         // Snapshotted projects are added next to the ones from the update, which
                         // were removed at the start of SaveUpdate and so are not in the snapshot.
                         projectZoneDbAdded.Projects.AddRange(projectsTemp);
@@ -395,14 +391,14 @@ namespace Veldedor.Data
                         // Images of the carried-over projects are queued for download again
                         // because their image rows were removed above and recreated from the
                         // snapshot.
-                        foreach (var p in projectsTemp.SelectMany(deletedProject => deletedProject.Images))
+                        foreach (var image in projectsTemp.SelectMany(project => project.Images))
                         {
-                            _imagesIdToDownload.Add(GetImageResponseInfo(p.Id));
+                            _imagesIdToDownload.Add(GetImageResponseInfo(image.Id));
                         }
 
                         //Save the information images
-                        _imagesIdToDownload.AddRange(projectZoneDb.InformationImages.Select(GetImageResponseInfo));
-                        _imagesIdToDownload.AddRange(projectZoneDb.Timelines.Select(timeline => GetImageResponseInfo(timeline.Image)));
+                        _imagesIdToDownload.AddRange(projectZone.InformationImages.Select(GetImageResponseInfo));
+                        _imagesIdToDownload.AddRange(projectZone.Timelines.Select(timeline => GetImageResponseInfo(timeline.Image)));
                         databaseContext.ProjectZonesDB.Add(projectZoneDbAdded);
                     }
                     else
@@ -445,18 +441,18 @@ namespace Veldedor.Data
             return projectTransportDb;
         }
 
-        private ProjectZoneDB CopyProjectZoneInDb(ProjectZone projectZoneDb, List<Project> projects)
+        private ProjectZoneDB CopyProjectZoneInDb(ProjectZone projectZone, List<Project> projects)
         {
-            var projectZoneT = new ProjectZoneDB
+            var projectZoneDb = new ProjectZoneDB
             {
-                Id = projectZoneDb.Id,
-                Name = projectZoneDb.Name,
-                Information = projectZoneDb.Information,
-                Subtitle = projectZoneDb.Subtitle,
+                Id = projectZone.Id,
+                Name = projectZone.Name,
+                Information = projectZone.Information,
+                Subtitle = projectZone.Subtitle,
             };
-            foreach (var image in projectZoneDb.InformationImages)
+            foreach (var image in projectZone.InformationImages)
             {
-                projectZoneT.ImagesInformation.Add(
+                projectZoneDb.ImagesInformation.Add(
                     new ImageIdDB
                     {
                         Id = image
@@ -466,14 +462,14 @@ namespace Veldedor.Data
                 _imagesIdToDownload.Add(GetImageResponseInfo(image));
             }
             if (projects != null)
-                projectZoneT.Projects.AddRange(projects.Select(CopyProjectDb));
+                projectZoneDb.Projects.AddRange(projects.Select(CopyProjectDb));
 
             // Timelines are replaced with a new list, while ImagesInformation and Projects are
             // expected to be initialised by ProjectZoneDB.
-            projectZoneT.Timelines = new List<TimelineDB>();
-            foreach (var e in projectZoneDb.Timelines)
+            projectZoneDb.Timelines = new List<TimelineDB>();
+            foreach (var e in projectZone.Timelines)
             {
-                projectZoneT.Timelines.Add(new TimelineDB
+                projectZoneDb.Timelines.Add(new TimelineDB
                 {
                     Id = e.Id,
                     ImageId = e.Image,
@@ -481,10 +477,10 @@ namespace Veldedor.Data
                     Year = e.Year
                 });
             }
-            projectZoneT.PositionY = projectZoneDb.PositionY;
-            projectZoneT.PositionX = projectZoneDb.PositionX;
-            projectZoneT.Color = projectZoneDb.Color;
-            return projectZoneT;
+            projectZoneDb.PositionY = projectZone.PositionY;
+            projectZoneDb.PositionX = projectZone.PositionX;
+            projectZoneDb.Color = projectZone.Color;
+            return projectZoneDb;
         }
 
         private ProjectDB CopyProjectDb(Project project)
@@ -550,12 +546,7 @@ namespace Veldedor.Data
                 timestamp = settingsClient.TimeStamp;
             }
 
-            UpdateResponse updatesResponse = null;
-            {
-                updatesResponse = GetUpdatesResponse(timestamp);
-            }
-
-            _updatesResponse = updatesResponse;
+            _updatesResponse = GetUpdatesResponse(timestamp);
         }
 
         /// <summary>

@@ -38,15 +38,15 @@ namespace Veldedor.Core.View
                 {
                     // Each ellipse starts 5 units further right of -50, e.g. child 0 at -50 and
                     // child 3 at -35, which also offsets its phase in the sine wave.
-                    TranslateTransform today = new TranslateTransform {X = -50 + i*5};
-                    this._translateList.Add(today);
+                    TranslateTransform translateTransform = new TranslateTransform {X = -50 + i*5};
+                    this._translateList.Add(translateTransform);
 
                     // The translate sits inside a group, so any later transform is added alongside
                     // it and does not replace it.
                     currentEllipse.RenderTransform = new TransformGroup();
                     currentEllipse.RenderTransformOrigin = new Point(0.5, 0.5);
 
-                    ((TransformGroup) currentEllipse.RenderTransform).Children.Add(today);
+                    ((TransformGroup) currentEllipse.RenderTransform).Children.Add(translateTransform);
                 }
             }
 
