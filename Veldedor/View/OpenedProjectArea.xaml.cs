@@ -271,25 +271,24 @@ namespace Veldedor.View
                 }
                 if (!_isComingBack)
                 {
-                    var parentElement = this;
                     var parent = App.MainContainer;
-                    if (parent != null && parentElement.IsDescendantOf(parent))
+                    if (parent != null && IsDescendantOf(parent))
                     {
-                        var bounds = TransformToAncestor(parent).TransformBounds(new Rect(0, 0, parentElement.ActualWidth, parentElement.ActualHeight));
+                        var bounds = TransformToAncestor(parent).TransformBounds(new Rect(0, 0, ActualWidth, ActualHeight));
 
                         // Horizontal movement is allowed while the panel is within both limits, or
                         // when it moves back inward once past one. Example: width 400 in a
                         // 1920-wide container gives Right < 2120 and Left > −266.7.
-                        if (bounds.Right - parentElement.ActualWidth / 2 >= parent.ActualWidth && e.DeltaManipulation.Translation.X < 0 ||
-                           (bounds.Left + (parentElement.ActualWidth * 2 / 3) <= 0 && e.DeltaManipulation.Translation.X > 0) ||
-                           (bounds.Right - parentElement.ActualWidth / 2 < parent.ActualWidth && (bounds.Left + (parentElement.ActualWidth * 2 / 3) > 0)))
+                        if (bounds.Right - ActualWidth / 2 >= parent.ActualWidth && e.DeltaManipulation.Translation.X < 0 ||
+                           (bounds.Left + (ActualWidth * 2 / 3) <= 0 && e.DeltaManipulation.Translation.X > 0) ||
+                           (bounds.Right - ActualWidth / 2 < parent.ActualWidth && (bounds.Left + (ActualWidth * 2 / 3) > 0)))
                         {
                             _mTranslation.X += e.DeltaManipulation.Translation.X;
                         }
 
-                        if (bounds.Bottom - parentElement.ActualHeight / 2 >= parent.ActualHeight && e.DeltaManipulation.Translation.Y < 0 ||
-                           (bounds.Top + (parentElement.ActualHeight * 2 / 3) <= 0 && e.DeltaManipulation.Translation.Y > 0) ||
-                           (bounds.Bottom - parentElement.ActualHeight / 2 < parent.ActualHeight && (bounds.Top + parentElement.ActualHeight * 2 / 3) > 0))
+                        if (bounds.Bottom - ActualHeight / 2 >= parent.ActualHeight && e.DeltaManipulation.Translation.Y < 0 ||
+                           (bounds.Top + (ActualHeight * 2 / 3) <= 0 && e.DeltaManipulation.Translation.Y > 0) ||
+                           (bounds.Bottom - ActualHeight / 2 < parent.ActualHeight && (bounds.Top + ActualHeight * 2 / 3) > 0))
                         {
                             _mTranslation.Y += e.DeltaManipulation.Translation.Y;
                         }

@@ -202,7 +202,7 @@ namespace Veldedor.View
             // Deltas arrive in MainContainer coordinates. Rotating by the negated angle expresses
             // them along the sheet's own axes. At 90°, a container drag of (0,10) becomes (10,0).
             RotateTransform inverseRotation = new RotateTransform(-_mRotation.Angle);
-            Point translationRelativeToWindow =
+            Point translationRelativeToSheet =
                 inverseRotation.Transform(new Point(e.DeltaManipulation.Translation.X, e.DeltaManipulation.Translation.Y));
 
             // A touch that has neither moved 10 units nor turned is still a tap: nothing moves, and
@@ -213,7 +213,7 @@ namespace Veldedor.View
             // Completed. Mode 1 means a mostly vertical drag starting on ScrollViewer scrolls the
             // text. Anything else is mode 2, which moves the sheet.
             if (_manipulatedId == 0) {
-                if (Equals(e.OriginalSource, ScrollViewer) && Math.Abs(translationRelativeToWindow.Y) > Math.Abs(translationRelativeToWindow.X)) {
+                if (Equals(e.OriginalSource, ScrollViewer) && Math.Abs(translationRelativeToSheet.Y) > Math.Abs(translationRelativeToSheet.X)) {
                     _manipulatedId = 1;
                 } 
                 else {
@@ -223,7 +223,7 @@ namespace Veldedor.View
 
             if (_manipulatedId == 1) {
                 // Scrolling informations
-                OnInfoScroll(translationRelativeToWindow.Y);
+                OnInfoScroll(translationRelativeToSheet.Y);
             }
             else if (_manipulatedId == 2) {
                 // Translating sheet
@@ -249,30 +249,29 @@ namespace Veldedor.View
                     }
 
                     if (!_isComingBack) {
-                        FrameworkElement visual = this;
                         FrameworkElement inContainer = App.MainContainer;
-                        if (inContainer != null && visual.IsDescendantOf(inContainer)) {
+                        if (inContainer != null && IsDescendantOf(inContainer)) {
                             Rect transformedBounds =
-                                visual.TransformToAncestor(inContainer)
+                                TransformToAncestor(inContainer)
                                     .TransformBounds(
-                                        new Rect(0.0, 0.0, visual.ActualWidth, visual.ActualHeight));
+                                        new Rect(0.0, 0.0, ActualWidth, ActualHeight));
 
                             // Each axis moves only while at most half the sheet is past the right
                             // or bottom edge and at most two thirds is past the left or top edge.
                             // Once past, only deltas pointing back inward apply. With a 1920-wide
                             // container and a 600-wide sheet, right ≥ 2220 or left ≤ −400 blocks
                             // outward X moves.
-                            if ((((transformedBounds.Right - visual.ActualWidth/2 >= inContainer.ActualWidth) && (e.DeltaManipulation.Translation.X < 0))
-                                 || ((transformedBounds.Left + (visual.ActualWidth * 2 / 3) <= 0) && (e.DeltaManipulation.Translation.X > 0)))
-                                  ||  (transformedBounds.Right - visual.ActualWidth / 2 < inContainer.ActualWidth && transformedBounds.Left + visual.ActualWidth * 2 / 3 > 0)) 
+                            if ((((transformedBounds.Right - ActualWidth/2 >= inContainer.ActualWidth) && (e.DeltaManipulation.Translation.X < 0))
+                                 || ((transformedBounds.Left + (ActualWidth * 2 / 3) <= 0) && (e.DeltaManipulation.Translation.X > 0)))
+                                  ||  (transformedBounds.Right - ActualWidth / 2 < inContainer.ActualWidth && transformedBounds.Left + ActualWidth * 2 / 3 > 0)) 
                             {
                                 _mTranslation.X += e.DeltaManipulation.Translation.X;
                             }
 
 
-                            if ((((transformedBounds.Bottom - visual.ActualHeight / 2 >= inContainer.ActualHeight) && (e.DeltaManipulation.Translation.Y < 0))
-                                 || ((transformedBounds.Top + (visual.ActualHeight * 2 / 3) <= 0) && (e.DeltaManipulation.Translation.Y > 0))) 
-                                 ||  (transformedBounds.Bottom - visual.ActualHeight / 2 < inContainer.ActualHeight && transformedBounds.Top + visual.ActualHeight * 2 / 3 > 0)) 
+                            if ((((transformedBounds.Bottom - ActualHeight / 2 >= inContainer.ActualHeight) && (e.DeltaManipulation.Translation.Y < 0))
+                                 || ((transformedBounds.Top + (ActualHeight * 2 / 3) <= 0) && (e.DeltaManipulation.Translation.Y > 0))) 
+                                 ||  (transformedBounds.Bottom - ActualHeight / 2 < inContainer.ActualHeight && transformedBounds.Top + ActualHeight * 2 / 3 > 0)) 
                             {
                                 _mTranslation.Y += e.DeltaManipulation.Translation.Y;
                             }

@@ -102,15 +102,15 @@ namespace Veldedor.View
             StartTranslation(args.Positif, args.Offset);
             ViewModel.GoToIndex(args.SelectionIndex);
         }
-        private void StartTranslation(bool positif, int selectionIndex)
+        private void StartTranslation(bool positif, int offset)
         {
             ViewModel.Animating = true;
             var coeff = positif ? 1 : -1;
-            coeff *= selectionIndex;
+            coeff *= offset;
 
             // HoldEnd keeps the animated value in place. The next transition reads that held
             // value, so successive steps add up.
-            var animationBetterIndex = new DoubleAnimation(Image1.Offset, Image1.Offset + coeff, TimeSpan.FromSeconds(0.8),
+            var offsetAnimation = new DoubleAnimation(Image1.Offset, Image1.Offset + coeff, TimeSpan.FromSeconds(0.8),
                 FillBehavior.HoldEnd) { BeginTime = TimeSpan.FromSeconds(0) };
             // The title and info button dim during 0–0.2 s and return during 0.6–0.8 s, ending
             // with the carousel move.
@@ -119,33 +119,33 @@ namespace Veldedor.View
             var animationIn1 = new DoubleAnimation(0.1, 1, TimeSpan.FromSeconds(0.2), FillBehavior.HoldEnd)
             { BeginTime = TimeSpan.FromSeconds(0.6) };  // 2nd title opacity anim
 
-            var animationOutText2 = new DoubleAnimation(TextBlock.Opacity, 0.1, TimeSpan.FromSeconds(0.2),
+            var animationOutInfoBtn = new DoubleAnimation(TextBlock.Opacity, 0.1, TimeSpan.FromSeconds(0.2),
                 FillBehavior.HoldEnd) { BeginTime = TimeSpan.FromSeconds(0) };
-            var animationInText2 = new DoubleAnimation(0.1, 1, TimeSpan.FromSeconds(0.2), FillBehavior.HoldEnd)
+            var animationInInfoBtn = new DoubleAnimation(0.1, 1, TimeSpan.FromSeconds(0.2), FillBehavior.HoldEnd)
             { BeginTime = TimeSpan.FromSeconds(0.6) };
 
             Sb = new Storyboard();
 
-            Storyboard.SetTarget(animationBetterIndex, Image1);
+            Storyboard.SetTarget(offsetAnimation, Image1);
             Storyboard.SetTarget(animationOut1, TextBlock);
             Storyboard.SetTarget(animationIn1, TextBlock);
 
-            Storyboard.SetTarget(animationOutText2, InfoBtn);
-            Storyboard.SetTarget(animationInText2, InfoBtn);
+            Storyboard.SetTarget(animationOutInfoBtn, InfoBtn);
+            Storyboard.SetTarget(animationInInfoBtn, InfoBtn);
 
-            Storyboard.SetTargetProperty(animationBetterIndex, new PropertyPath("(Offset)"));
+            Storyboard.SetTargetProperty(offsetAnimation, new PropertyPath("(Offset)"));
             Storyboard.SetTargetProperty(animationOut1, new PropertyPath("(Opacity)"));
             Storyboard.SetTargetProperty(animationIn1, new PropertyPath("(Opacity)"));
 
-            Storyboard.SetTargetProperty(animationOutText2, new PropertyPath("(Opacity)"));
-            Storyboard.SetTargetProperty(animationInText2, new PropertyPath("(Opacity)"));
+            Storyboard.SetTargetProperty(animationOutInfoBtn, new PropertyPath("(Opacity)"));
+            Storyboard.SetTargetProperty(animationInInfoBtn, new PropertyPath("(Opacity)"));
 
-            Sb.Children.Add(animationBetterIndex);
+            Sb.Children.Add(offsetAnimation);
             Sb.Children.Add(animationOut1);
             Sb.Children.Add(animationIn1);
 
-            Sb.Children.Add(animationOutText2);
-            Sb.Children.Add(animationInText2);
+            Sb.Children.Add(animationOutInfoBtn);
+            Sb.Children.Add(animationInInfoBtn);
 
             // Animating is cleared here, or when the screen leaves this view before the end.
             Sb.Completed += (a, b) =>
