@@ -49,12 +49,12 @@ namespace Veldedor
 
             LogManager.GetCurrentClassLogger().Info(GC.GetTotalMemory(false));
 
-            ScreenLauncher swindow = new ScreenLauncher(Version);
+            ScreenLauncher launcher = new ScreenLauncher(Version);
             // Fired by the launcher when updating is done; swaps the launcher for the map shell.
-            swindow.ViewModel.OnUpdateEnded = new DelegateCommand(ExecuteMethod);
-            swindow.ViewModel.CloseCommand = new DelegateCommand(OnClose);
+            launcher.ViewModel.OnUpdateEnded = new DelegateCommand(OnUpdateEnded);
+            launcher.ViewModel.CloseCommand = new DelegateCommand(OnClose);
 
-            MainWindow = swindow;
+            MainWindow = launcher;
             MainWindow.Show();
 
             try
@@ -67,27 +67,27 @@ namespace Veldedor
                 LogManager.GetCurrentClassLogger().Error("Erreur initialisation DB - utilisation des données de test: " + ex.Message);
             }
             // The check reads the database, so it starts once the tables exist.
-            swindow.Init();
+            launcher.Init();
         }
 
         private static bool IsAppAlreadyRunning()
         {
             var currentProcess = Process.GetCurrentProcess();
             var procList = Process.GetProcessesByName(currentProcess.ProcessName).ToList();
-            Process processToBeKilled = null;
+            Process otherProcess = null;
             foreach (var process in procList)
             {
                 if (process.Id != currentProcess.Id)
                 {
                    // Only the first other process with the same name is brought forward; any
                    // further copies are ignored.
-                   processToBeKilled = process;
+                   otherProcess = process;
                    break;
                 }
             }
-            if (processToBeKilled != null)
+            if (otherProcess != null)
             {
-                SetForegroundWindow(processToBeKilled.MainWindowHandle);
+                SetForegroundWindow(otherProcess.MainWindowHandle);
                 // Shutdown is queued on the dispatcher, so OnStartup returns at once in this
                 // second copy before it exits.
                 Current.Shutdown();
@@ -101,7 +101,7 @@ namespace Veldedor
             Current.Shutdown();
         }
 
-        private void ExecuteMethod()
+        private void OnUpdateEnded()
         {
             // The launcher's commands and view model are cleared before the shell opens so the
             // hidden window holds no path back into this class.

@@ -53,7 +53,7 @@ namespace RallaTro
             {
                ViewModel =
                 {
-                    OnUpdateEnded = new DelegateCommand(ExecuteMethod),
+                    OnUpdateEnded = new DelegateCommand(OnUpdateEnded),
                     CloseCommand = new DelegateCommand(OnClose)
                 }
             };
@@ -115,7 +115,7 @@ namespace RallaTro
             Current.Shutdown();
         }
 
-        private void ExecuteMethod()
+        private void OnUpdateEnded()
         {
             // The launcher's commands and view model are cleared so they keep no reference to App
             // handlers once the Shell replaces it.

@@ -118,8 +118,7 @@ namespace Veldedor.View
 			  this.Dispatcher.Invoke(() => { 
                       // The Tag holds the button pressed last, which picks the direction on each
                       // tick.
-                      var tag = _scrollTimer.Tag as UiElements.Button.BackBtn;
-						Scroll(tag);
+                      Scroll(_scrollTimer.Tag as UiElements.Button.BackBtn);
                   });
 									  
         }
@@ -139,8 +138,7 @@ namespace Veldedor.View
             // Shared by both arrow buttons; the direction is read from the button's Name inside
             // Scroll.
             _scrollTimer.Tag = sender;
-	        var scrollDir = sender as UiElements.Button.BackBtn;
-	        Scroll(scrollDir);
+	        Scroll(sender as UiElements.Button.BackBtn);
             _scrollTimer.Start();
             e.Handled = true;
 

@@ -219,8 +219,8 @@ namespace Veldedor.View
         {
             // The inner screens are looked up on every delta because the sheet content can change
             // between gestures.
-            var infoSheet = Ui.GetChildOfType<InfoSheetScreen>(AreaSheet.SheetImg as DependencyObject);
-            var sheetScreen = Ui.GetChildOfType<SheetScreen>(AreaSheet.SheetImg as DependencyObject);
+            var infoSheet = Ui.GetChildOfType<InfoSheetScreen>(AreaSheet.SheetImg);
+            var sheetScreen = Ui.GetChildOfType<SheetScreen>(AreaSheet.SheetImg);
 
             // Gestures are ignored unless the area is open.
             if (ViewModel == null) return;
@@ -233,9 +233,9 @@ namespace Veldedor.View
             if (_manipulatedId == 0)
             {
                 // This walks a fixed parent chain (element, ContentPresenter, ItemsControl,
-                // PoiListBtn). If any step has another type, item is null and the gesture falls
+                // PoiListBtn). If any step has another type, poiListBtn is null and the gesture falls
                 // through to moving the area.
-                var item = (((e.OriginalSource as FrameworkElement)?.Parent as ContentPresenter)?.Parent as ItemsControl)?.Parent as PoiListBtn;
+                var poiListBtn = (((e.OriginalSource as FrameworkElement)?.Parent as ContentPresenter)?.Parent as ItemsControl)?.Parent as PoiListBtn;
                 if (infoSheet != null && Equals(e.OriginalSource, infoSheet.ScrollViewer))
                 {
                     if (Math.Abs(e.DeltaManipulation.Translation.Y) > Math.Abs(e.DeltaManipulation.Translation.X))
@@ -247,13 +247,13 @@ namespace Veldedor.View
                         _manipulatedId = 3;
                     }
                 }
-                else if (sheetScreen != null && item != null)
+                else if (sheetScreen != null && poiListBtn != null)
                 {
                     if (Math.Abs(e.DeltaManipulation.Translation.Y) > Math.Abs(e.DeltaManipulation.Translation.X))
                     {
                         if (Math.Abs(e.DeltaManipulation.Translation.Y) > 0.1)
                         {
-                            item.ViewModel.IsManipulated = true;
+                            poiListBtn.ViewModel.IsManipulated = true;
                             _manipulatedId = 2;
                         }
                     }
@@ -298,22 +298,21 @@ namespace Veldedor.View
                 // Once past a limit, only movement back toward the inside is applied.
                 if (!_isComingBack)
                 {
-                    var container1 = this as FrameworkElement;
-                    var container = App.MainContainer as FrameworkElement;
-                    if (container != null && container1.IsDescendantOf(container))
+                    var container = App.MainContainer;
+                    if (container != null && IsDescendantOf(container))
                     {
                         var transformToAncestor = this.TransformToAncestor(container);
-                        var rectangle = transformToAncestor.TransformBounds(new Rect(0, 0, container1.ActualWidth, container1.ActualHeight));
-                        if (rectangle.Right - container1.ActualWidth / 2d >= container.ActualWidth && e.DeltaManipulation.Translation.X < 0 ||
-                            rectangle.Left + container1.ActualWidth * 2 / 3d <= 0 && e.DeltaManipulation.Translation.X > 0 ||
-                            rectangle.Right - container1.ActualWidth / 2d < container.ActualWidth && rectangle.Left + container1.ActualWidth * 2 / 3d > 0)
+                        var rectangle = transformToAncestor.TransformBounds(new Rect(0, 0, ActualWidth, ActualHeight));
+                        if (rectangle.Right - ActualWidth / 2d >= container.ActualWidth && e.DeltaManipulation.Translation.X < 0 ||
+                            rectangle.Left + ActualWidth * 2 / 3d <= 0 && e.DeltaManipulation.Translation.X > 0 ||
+                            rectangle.Right - ActualWidth / 2d < container.ActualWidth && rectangle.Left + ActualWidth * 2 / 3d > 0)
                         {
                             _mTranslation.X += e.DeltaManipulation.Translation.X;
                         }
 
-                        if (rectangle.Bottom - container1.ActualHeight / 2d >= container.ActualHeight && e.DeltaManipulation.Translation.Y < 0 ||
-                            rectangle.Top + container1.ActualHeight * 2 / 3d <= 0 && e.DeltaManipulation.Translation.Y > 0 ||
-                            rectangle.Bottom - container1.ActualHeight / 2d < container.ActualHeight && rectangle.Top + container1.ActualHeight * 2 / 3d > 0)
+                        if (rectangle.Bottom - ActualHeight / 2d >= container.ActualHeight && e.DeltaManipulation.Translation.Y < 0 ||
+                            rectangle.Top + ActualHeight * 2 / 3d <= 0 && e.DeltaManipulation.Translation.Y > 0 ||
+                            rectangle.Bottom - ActualHeight / 2d < container.ActualHeight && rectangle.Top + ActualHeight * 2 / 3d > 0)
                         {
                             _mTranslation.Y += e.DeltaManipulation.Translation.Y;
                         }
