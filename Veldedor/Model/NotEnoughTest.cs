@@ -10,7 +10,7 @@ namespace Veldedor.Model
             return a + b;
         }
 
-        public int Subsctract(int a, int b)
+        public int Subtract(int a, int b)
         {
             return a - b;
         }

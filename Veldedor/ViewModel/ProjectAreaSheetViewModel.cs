@@ -361,15 +361,15 @@ namespace Veldedor.ViewModel
         /// Order matters. The pause state is carried over first, so the slideshow is started or
         /// stopped from the state the target then shows.
         /// </summary>
-        private void ProcessPoiScreen(SheetScreenViewModel sheetScreenViewModel, SolidColorBrush convertFrom)
+        private void ProcessPoiScreen(SheetScreenViewModel sheetScreenViewModel, SolidColorBrush screenColor)
         {
-            ColorBrush = convertFrom;
+            ColorBrush = screenColor;
             SetPoiSelection(sheetScreenViewModel, true);
 
             // Pause state carries over only from another theme screen. Coming from an info screen,
             // the target keeps its own.
-            var targetScreen = CurrentScreen as SheetScreenViewModel;
-            if (targetScreen != null) sheetScreenViewModel.ButtonState = targetScreen.ButtonState;
+            var previousScreen = CurrentScreen as SheetScreenViewModel;
+            if (previousScreen != null) sheetScreenViewModel.ButtonState = previousScreen.ButtonState;
 
             if (sheetScreenViewModel.ButtonState == EButtonState.Default)
             {

@@ -191,9 +191,9 @@ namespace Veldedor.ViewModel
                         ImageList = new List<string>()
                     };
 
-                    foreach (var imagePath in iter.Images)
+                    foreach (var image in iter.Images)
                     {
-                        model.ImageList.Add(ImageManager.GetImagePath(imagePath.Id));
+                        model.ImageList.Add(ImageManager.GetImagePath(image.Id));
                     }
 
                     var vm = new ProjectViewModel
@@ -213,16 +213,13 @@ namespace Veldedor.ViewModel
                     vm.ProjectPoi.ScreenPos =
                             new Point(iter.PositionX * scaleX - 20,
                                       iter.PositionY * scaleY - 20);
-
-
-                    var projectSheetViewModel = vm.ProjectSheet;
                     var refPoint = new RefPoint();
                     // Every project sheet starts 100 units to the right of the area's current
                     // position, so ScreenPos must be set before this method runs.
                     refPoint.InitPoint = new Point(ScreenPos.CurrentPoint.X + 100, ScreenPos.CurrentPoint.Y);
                     refPoint.CurrentPoint = new Point(ScreenPos.CurrentPoint.X + 100, ScreenPos.CurrentPoint.Y);
 
-                    projectSheetViewModel.ScreenPos = refPoint;
+                    vm.ProjectSheet.ScreenPos = refPoint;
                     count++;
                 }
             }
@@ -291,11 +288,10 @@ namespace Veldedor.ViewModel
                     Id = Id * 100 + i,
                 };
                 vm.Initialize(BorderColor); 
-                var projectSheetViewModel = vm.ProjectSheet;
                 var refPoint = new RefPoint();
                 refPoint.CurrentPoint = new Point(ScreenPos.CurrentPoint.X + 100, ScreenPos.CurrentPoint.Y);
                 refPoint.InitPoint = new Point(ScreenPos.CurrentPoint.X + 100, ScreenPos.CurrentPoint.Y);
-                projectSheetViewModel.ScreenPos = refPoint;
+                vm.ProjectSheet.ScreenPos = refPoint;
 
                 ProjectCollection.Add(vm);
                 vm.OpenEvent += ProjectOnOpenEvent;

@@ -129,7 +129,7 @@ namespace Veldedor.ViewModel
             if (Animating) return;
 
             var action = obj as String; 
-            if (obj as String == "Previous")
+            if (action == "Previous")
             {
                 SelectorViewModel.NavigateTo(SelectorViewModel.CurrentIndex - 1);
             }

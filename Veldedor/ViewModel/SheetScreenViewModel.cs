@@ -174,15 +174,15 @@ namespace Veldedor.ViewModel
                 return;
             }
 
-            var targetPage = obj as string;
+            var direction = obj as string;
             SelectorViewModel.StopDiaporama();
 
-            if (targetPage == "Previous")
+            if (direction == "Previous")
             {
                 SelectorViewModel.NavigateTo(SelectorViewModel.CurrentIndex - 1);
             }
 
-            if (targetPage == "Next")
+            if (direction == "Next")
             {
                 SelectorViewModel.NavigateTo(SelectorViewModel.CurrentIndex + 1);
             }

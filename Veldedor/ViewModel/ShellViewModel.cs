@@ -116,7 +116,7 @@ namespace Veldedor.ViewModel
             // share one ProjectModel.
             ProjectModel defaultProjectModel = projectModel;
 
-            ProjectTransportDB referenceProject = null;
+            ProjectTransportDB line10 = null;
             // Only the first row with this LigneId is used; later rows with the same LigneId are
             // ignored.
             foreach (ProjectTransportDB projectTransportDB in networkProject)
@@ -124,27 +124,27 @@ namespace Veldedor.ViewModel
                 // Lines 10, 20 and 30 get the Transports pictogram; the others get Connexion.
                 if (projectTransportDB.LigneId == 10)
                 {
-                    referenceProject = projectTransportDB;
+                    line10 = projectTransportDB;
                     break;
                 }
             }
             // When the line is found, its Date becomes DateYear, which NetworkSliderOnDateChanged
             // compares against the slider to show or hide the point.
-            if (referenceProject != null)
+            if (line10 != null)
             {
                 projectModel = new ProjectModel
                                {
-                                   Info = referenceProject.Information,
+                                   Info = line10.Information,
                                    PoiType = EPoiPicto.Transports,
-                                   Title = referenceProject.Name,
+                                   Title = line10.Name,
                                    ProjectSite = "Veldedor-Sur-Seine",
-                                   DateYear = referenceProject.Date,
+                                   DateYear = line10.Date,
                                    ImageList = new List<string>()
                                };
 
-                foreach (ImageIdDB id in referenceProject.Images)
+                foreach (ImageIdDB image in line10.Images)
                 {
-                    projectModel.ImageList.Add(ImageManager.GetImagePath(id.Id));
+                    projectModel.ImageList.Add(ImageManager.GetImagePath(image.Id));
                 }
             }
             else
@@ -162,30 +162,30 @@ namespace Veldedor.ViewModel
             pVm.ProjectSheet.ScreenPos = new RefPoint { CurrentPoint = new Point(920, 470), InitPoint = new Point(920, 470) };
             NetworkPoi.Add(pVm);
 
-            ProjectTransportDB referenceProject2 = null;
+            ProjectTransportDB line3 = null;
             foreach (ProjectTransportDB projectTransportDB in networkProject)
             {
                 if (projectTransportDB.LigneId == 3)
                 {
-                    referenceProject2 = projectTransportDB;
+                    line3 = projectTransportDB;
                     break;
                 }
             }
-            if (referenceProject2 != null)
+            if (line3 != null)
             {
                 projectModel = new ProjectModel
                                {
-                                   Info = referenceProject2.Information,
+                                   Info = line3.Information,
                                    PoiType = EPoiPicto.Connexion,
-                                   Title = referenceProject2.Name,
+                                   Title = line3.Name,
                                    ProjectSite = "Veldedor-Sur-Seine",
-                                   DateYear = referenceProject2.Date,
+                                   DateYear = line3.Date,
                                    ImageList = new List<string>()
                                };
 
-                foreach (ImageIdDB id in referenceProject2.Images)
+                foreach (ImageIdDB image in line3.Images)
                 {
-                    projectModel.ImageList.Add(ImageManager.GetImagePath(id.Id));
+                    projectModel.ImageList.Add(ImageManager.GetImagePath(image.Id));
                 }
             }
             else
@@ -199,30 +199,30 @@ namespace Veldedor.ViewModel
             pVm.ProjectSheet.ScreenPos = new RefPoint { CurrentPoint = new Point(1250, 520), InitPoint = new Point(1250, 520) };
             NetworkPoi.Add(pVm);
 
-            ProjectTransportDB referenceProject3 = null;
+            ProjectTransportDB line1 = null;
             foreach (ProjectTransportDB projectTransportDB in networkProject)
             {
                 if (projectTransportDB.LigneId == 1)
                 {
-                    referenceProject3 = projectTransportDB;
+                    line1 = projectTransportDB;
                     break;
                 }
             }
-            if (referenceProject3 != null)
+            if (line1 != null)
             {
                 projectModel = new ProjectModel
                                {
-                                   Info = referenceProject3.Information,
+                                   Info = line1.Information,
                                    PoiType = EPoiPicto.Connexion,
-                                   Title = referenceProject3.Name,
+                                   Title = line1.Name,
                                    ProjectSite = "Veldedor-Sur-Seine",
-                                   DateYear = referenceProject3.Date,
+                                   DateYear = line1.Date,
                                    ImageList = new List<string>()
                                };
 
-                foreach (ImageIdDB id in referenceProject3.Images)
+                foreach (ImageIdDB image in line1.Images)
                 {
-                    projectModel.ImageList.Add(ImageManager.GetImagePath(id.Id));
+                    projectModel.ImageList.Add(ImageManager.GetImagePath(image.Id));
                 }
             }
             else
@@ -236,30 +236,30 @@ namespace Veldedor.ViewModel
             pVm.ProjectSheet.ScreenPos = new RefPoint { CurrentPoint = new Point(425, 600), InitPoint = new Point(425, 600) };
             NetworkPoi.Add(pVm);
 
-            ProjectTransportDB referenceProject4 = null;
+            ProjectTransportDB line5 = null;
             foreach (ProjectTransportDB projectTransportDB in networkProject)
             {
                 if (projectTransportDB.LigneId == 5)
                 {
-                    referenceProject4 = projectTransportDB;
+                    line5 = projectTransportDB;
                     break;
                 }
             }
-            if (referenceProject4 != null)
+            if (line5 != null)
             {
                 projectModel = new ProjectModel
                                {
-                                   Info = referenceProject4.Information,
+                                   Info = line5.Information,
                                    PoiType = EPoiPicto.Connexion,
-                                   Title = referenceProject4.Name,
+                                   Title = line5.Name,
                                    ProjectSite = "Veldedor-Sur-Seine",
-                                   DateYear = referenceProject4.Date,
+                                   DateYear = line5.Date,
                                    ImageList = new List<string>()
                                };
 
-                foreach (ImageIdDB id in referenceProject4.Images)
+                foreach (ImageIdDB image in line5.Images)
                 {
-                    projectModel.ImageList.Add(ImageManager.GetImagePath(id.Id));
+                    projectModel.ImageList.Add(ImageManager.GetImagePath(image.Id));
                 }
             }
             else
@@ -273,30 +273,30 @@ namespace Veldedor.ViewModel
             pVm.ProjectSheet.ScreenPos = new RefPoint { CurrentPoint = new Point(570, 460), InitPoint = new Point(570, 460) };
             NetworkPoi.Add(pVm);
 
-            ProjectTransportDB referenceProject5 = null;
+            ProjectTransportDB line2 = null;
             foreach (ProjectTransportDB projectTransportDB in networkProject)
             {
                 if (projectTransportDB.LigneId == 2)
                 {
-                    referenceProject5 = projectTransportDB;
+                    line2 = projectTransportDB;
                     break;
                 }
             }
-            if (referenceProject5 != null)
+            if (line2 != null)
             {
                 projectModel = new ProjectModel
                                {
-                                   Info = referenceProject5.Information,
+                                   Info = line2.Information,
                                    PoiType = EPoiPicto.Connexion,
-                                   Title = referenceProject5.Name,
+                                   Title = line2.Name,
                                    ProjectSite = "Veldedor-Sur-Seine",
-                                   DateYear = referenceProject5.Date,
+                                   DateYear = line2.Date,
                                    ImageList = new List<string>()
                                };
 
-                foreach (ImageIdDB id in referenceProject5.Images)
+                foreach (ImageIdDB image in line2.Images)
                 {
-                    projectModel.ImageList.Add(ImageManager.GetImagePath(id.Id));
+                    projectModel.ImageList.Add(ImageManager.GetImagePath(image.Id));
                 }
             }
             else
@@ -310,30 +310,30 @@ namespace Veldedor.ViewModel
             pVm.ProjectSheet.ScreenPos = new RefPoint { CurrentPoint = new Point(910, 600), InitPoint = new Point(910, 600) };
             NetworkPoi.Add(pVm);
 
-            ProjectTransportDB referenceProject6 = null;
+            ProjectTransportDB line4 = null;
             foreach (ProjectTransportDB projectTransportDB in networkProject)
             {
                 if (projectTransportDB.LigneId == 4)
                 {
-                    referenceProject6 = projectTransportDB;
+                    line4 = projectTransportDB;
                     break;
                 }
             }
-            if (referenceProject6 != null)
+            if (line4 != null)
             {
                 projectModel = new ProjectModel
                                {
-                                   Info = referenceProject6.Information,
+                                   Info = line4.Information,
                                    PoiType = EPoiPicto.Connexion,
-                                   Title = referenceProject6.Name,
+                                   Title = line4.Name,
                                    ProjectSite = "Veldedor-Sur-Seine",
-                                   DateYear = referenceProject6.Date,
+                                   DateYear = line4.Date,
                                    ImageList = new List<string>()
                                };
 
-                foreach (ImageIdDB id in referenceProject6.Images)
+                foreach (ImageIdDB image in line4.Images)
                 {
-                    projectModel.ImageList.Add(ImageManager.GetImagePath(id.Id));
+                    projectModel.ImageList.Add(ImageManager.GetImagePath(image.Id));
                 }
             }
             else
@@ -347,30 +347,30 @@ namespace Veldedor.ViewModel
             pVm.ProjectSheet.ScreenPos = new RefPoint { CurrentPoint = new Point(1350, 515), InitPoint = new Point(1350, 515) };
             NetworkPoi.Add(pVm);
 
-            ProjectTransportDB referenceProject7 = null;
+            ProjectTransportDB line20 = null;
             foreach (ProjectTransportDB projectTransportDB in networkProject)
             {
                 if (projectTransportDB.LigneId == 20)
                 {
-                    referenceProject7 = projectTransportDB;
+                    line20 = projectTransportDB;
                     break;
                 }
             }
-            if (referenceProject7 != null)
+            if (line20 != null)
             {
                 projectModel = new ProjectModel
                                {
-                                   Info = referenceProject7.Information,
+                                   Info = line20.Information,
                                    PoiType = EPoiPicto.Transports,
-                                   Title = referenceProject7.Name,
+                                   Title = line20.Name,
                                    ProjectSite = "Veldedor-Sur-Seine",
-                                   DateYear = referenceProject7.Date,
+                                   DateYear = line20.Date,
                                    ImageList = new List<string>()
                                };
 
-                foreach (ImageIdDB id in referenceProject7.Images)
+                foreach (ImageIdDB image in line20.Images)
                 {
-                    projectModel.ImageList.Add(ImageManager.GetImagePath(id.Id));
+                    projectModel.ImageList.Add(ImageManager.GetImagePath(image.Id));
                 }
             }
             else
@@ -384,30 +384,30 @@ namespace Veldedor.ViewModel
             pVm.ProjectSheet.ScreenPos = new RefPoint { CurrentPoint = new Point(1000, 125), InitPoint = new Point(1000, 125) };
             NetworkPoi.Add(pVm);
 
-            ProjectTransportDB referenceProject8 = null;
+            ProjectTransportDB line30 = null;
             foreach (ProjectTransportDB projectTransportDB in networkProject)
             {
                 if (projectTransportDB.LigneId == 30)
                 {
-                    referenceProject8 = projectTransportDB;
+                    line30 = projectTransportDB;
                     break;
                 }
             }
-            if (referenceProject8 != null)
+            if (line30 != null)
             {
                 projectModel = new ProjectModel
                                {
-                                   Info = referenceProject8.Information,
+                                   Info = line30.Information,
                                    PoiType = EPoiPicto.Transports,
-                                   Title = referenceProject8.Name,
+                                   Title = line30.Name,
                                    ProjectSite = "Veldedor-Sur-Seine",
-                                   DateYear = referenceProject8.Date,
+                                   DateYear = line30.Date,
                                    ImageList = new List<string>()
                                };
 
-                foreach (ImageIdDB id in referenceProject8.Images)
+                foreach (ImageIdDB image in line30.Images)
                 {
-                    projectModel.ImageList.Add(ImageManager.GetImagePath(id.Id));
+                    projectModel.ImageList.Add(ImageManager.GetImagePath(image.Id));
                 }
             }
             else
@@ -676,8 +676,8 @@ namespace Veldedor.ViewModel
                         {
                             CurrentPoint =
                                     new Point(
-                                            (double)rnd.Next(500, 1500),
-                                            (double)rnd.Next(300, 800))
+                                            rnd.Next(500, 1500),
+                                            rnd.Next(300, 800))
                         };
                 // InitPoint sits 100 px to the right of the sheet. For example, a sheet at (700,
                 // 400) gets (800, 400).
@@ -779,9 +779,9 @@ namespace Veldedor.ViewModel
                                              DateYear = p.Date,
                                              ImageList = new List<string>()
                                      };
-                foreach (ImageIdDB id2 in p.Images)
+                foreach (ImageIdDB image in p.Images)
                 {
-                    model.ImageList.Add(ImageManager.GetImagePath(id2.Id));
+                    model.ImageList.Add(ImageManager.GetImagePath(image.Id));
                 }
                 // id keeps counting from the number of zones, multiplied by ten. For example, with
                 // 3 zones the first free project gets 30 and the next one gets 40.
@@ -816,16 +816,16 @@ namespace Veldedor.ViewModel
                 // Finds the zone that owns the sheet. Only the first zone holding it counts.
                 foreach (ProjectAreaViewModel area in ProjectAreaCollection)
                 {
-                    ProjectViewModel test = null;
+                    ProjectViewModel ownerProject = null;
                     foreach (ProjectViewModel model in area.ProjectCollection)
                     {
                         if (model.ProjectSheet == obj.Sender)
                         {
-                            test = model;
+                            ownerProject = model;
                             break;
                         }
                     }
-                    if (test != null)
+                    if (ownerProject != null)
                     {
                         parent = area;
                         break;
@@ -835,12 +835,9 @@ namespace Veldedor.ViewModel
                 // without a link and is not added to OpenedSheet.
                 if (parent != null && parent.ProjectAreaState == EProjectAreaState.Open)
                 {
-                    RefPoint refPoint = parent.ScreenPos;
-
-
                     // Source and Dest are the live RefPoints of the sheet and the zone, so the
                     // link follows both as they move.
-                    Link.Add(new DynamicLinkViewModel { Id = obj.Sender.Id, Source = obj.Sender.ScreenPos, Dest = refPoint });
+                    Link.Add(new DynamicLinkViewModel { Id = obj.Sender.Id, Source = obj.Sender.ScreenPos, Dest = parent.ScreenPos });
                     OpenedSheet.Add(obj.Sender);
                 }
                 if (FreePoi != null)
@@ -1117,18 +1114,16 @@ namespace Veldedor.ViewModel
                             break;
                         }
                     }
-                    // Despite its name, this flag is true when the zone is not yet in
-                    // _openedAreaId. It goes false as soon as the zone's id is found there.
-                    bool isOpened = true;
+                    bool notYetOpened = true;
                     foreach (int i in _openedAreaId)
                     {
                         if (anruProject != null && anruProject.Id == i)
                         {
-                            isOpened = false;
+                            notYetOpened = false;
                             break;
                         }
                     }
-                    if (anruProject != null && isOpened)
+                    if (anruProject != null && notYetOpened)
                     {
                         // Goes through the zone's own TouchCommand, so it opens the same way as a
                         // user touch and reaches OnAreaOpen.

@@ -252,9 +252,9 @@ namespace RallaTro.ViewModel
 		/// Opens a POI screen: marks its POIs as tab-selected and starts or stops its slideshow
 		/// from the pressed state it ends up showing.
 		/// </summary>
-		private void ProcessPoiScreen(SheetScreenViewModel sheetScreenViewModel, SolidColorBrush convertFrom)
+		private void ProcessPoiScreen(SheetScreenViewModel sheetScreenViewModel, SolidColorBrush screenColor)
 		{
-			ColorBrush = convertFrom;
+			ColorBrush = screenColor;
 			SetPoiSelection(sheetScreenViewModel, true);
 
 			// The pressed state carries over from the previous sheet screen, so a paused slideshow

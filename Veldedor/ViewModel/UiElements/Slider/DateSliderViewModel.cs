@@ -73,10 +73,10 @@ namespace Veldedor.ViewModel.UiElements.Slider
 
 
         /// <summary>
-        /// list supplies one image URI per date and must be at least as long as dateList. Example
+        /// uriList supplies one image URI per date and must be at least as long as dateList. Example
         /// with two dates: 66 and 133 after integer division, then 44 and 111.
         /// </summary>
-        public void InitializeStraight(List<int> dateList,List<string> list)
+        public void InitializeStraight(List<int> dateList,List<string> uriList)
         {
             BtnCollection = new ObservableCollection<SliderBtnViewModel>();
 
@@ -90,7 +90,7 @@ namespace Veldedor.ViewModel.UiElements.Slider
                 var newBtn = new SliderBtnViewModel
                 {
                     Date = dateList[index],
-                    Uri = list[index],
+                    Uri = uriList[index],
                     Y = -25,
                     X = x
                 };

@@ -1,6 +1,6 @@
 namespace Veldedor.Model
 {
-	#region EProjectAreaSTate
+	#region EProjectAreaState
     /// <summary>
     /// State of the map.
     /// </summary>
@@ -14,5 +14,5 @@ namespace Veldedor.Model
 		Filtered
 	}
 
-	#endregion EProjectAreaSTate
+	#endregion EProjectAreaState
 }
