@@ -294,26 +294,25 @@ namespace RallaTro.View
                 }
                 if (!_isComingBack)
                 {
-                    var me = this as FrameworkElement;
                     var parent = App.MainContainer;
-                    if (parent != null && me.IsDescendantOf(parent))
+                    if (parent != null && IsDescendantOf(parent))
                     {
                         var rect =
                             this.TransformToAncestor(parent).TransformBounds(
-                                new Rect(0, 0, me.ActualWidth, me.ActualHeight));
+                                new Rect(0, 0, ActualWidth, ActualHeight));
                         // On each axis the drag moves freely while the centre is left of the right
                         // edge and the two-thirds point is right of zero. Beyond that, only motion
                         // back inward is accepted. Example: width 500 allows left down to about
                         // -333.
-                        if ((rect.Right - me.ActualWidth / 2 >= parent.ActualWidth && e.DeltaManipulation.Translation.X < 0) ||
-                            (rect.Left + me.ActualWidth * 2 / 3 <= 0 && e.DeltaManipulation.Translation.X > 0) ||
-                            (rect.Right - me.ActualWidth / 2 < parent.ActualWidth && rect.Left + me.ActualWidth * 2 / 3 > 0))
+                        if ((rect.Right - ActualWidth / 2 >= parent.ActualWidth && e.DeltaManipulation.Translation.X < 0) ||
+                            (rect.Left + ActualWidth * 2 / 3 <= 0 && e.DeltaManipulation.Translation.X > 0) ||
+                            (rect.Right - ActualWidth / 2 < parent.ActualWidth && rect.Left + ActualWidth * 2 / 3 > 0))
                         {
                             _mTranslation.X += e.DeltaManipulation.Translation.X;
                         }
-                        if ((rect.Bottom - me.ActualHeight / 2 >= parent.ActualHeight && e.DeltaManipulation.Translation.Y < 0) ||
-                            (rect.Top + me.ActualHeight * 2 / 3 <= 0 && e.DeltaManipulation.Translation.Y > 0) ||
-                            (rect.Bottom - me.ActualHeight / 2 < parent.ActualHeight && rect.Top + me.ActualHeight * 2 / 3 > 0))
+                        if ((rect.Bottom - ActualHeight / 2 >= parent.ActualHeight && e.DeltaManipulation.Translation.Y < 0) ||
+                            (rect.Top + ActualHeight * 2 / 3 <= 0 && e.DeltaManipulation.Translation.Y > 0) ||
+                            (rect.Bottom - ActualHeight / 2 < parent.ActualHeight && rect.Top + ActualHeight * 2 / 3 > 0))
                         {
                             _mTranslation.Y += e.DeltaManipulation.Translation.Y;
                         }

@@ -142,13 +142,13 @@ namespace RallaTro.View
             Width = 0;
             Height = 0;
 
-            var bt = new TranslateTransform()
+            var translateBack = new TranslateTransform()
             {
                 X = _mTranslation.X,
                 Y = _mTranslation.Y,
             };
 
-            // The animation is built from bt to this zeroed transform, so the zone glides back to
+            // The animation is built from translateBack to this zeroed transform, so the zone glides back to
             // offset zero instead of jumping there.
             _mTranslation.X = _mTranslation.Y = 0;
 
@@ -172,19 +172,14 @@ namespace RallaTro.View
 
                     if (opa != null)
                     {
-                        OpenedProjectArea s = opa;
-                        double k = 1;
-                        double k2 = 0;
-                        double c = 0.2;
-                        QuarticEase quarticEase = new QuarticEase() { EasingMode = EasingMode.EaseInOut };
                         // Removed when the fade ends, so the fade is seen.
-                        AnimateOpacity(s, k, k2, c, quarticEase, completed: () => MainLayout.Children.Remove(opa));
+                        AnimateOpacity(opa, 1, 0, 0.2, new QuarticEase() { EasingMode = EasingMode.EaseInOut }, completed: () => MainLayout.Children.Remove(opa));
                     }
 
                 });
             }
 
-            AnimateTranslation(bt, _mTranslation, 1, new QuarticEase() { EasingMode = EasingMode.EaseInOut });
+            AnimateTranslation(translateBack, _mTranslation, 1, new QuarticEase() { EasingMode = EasingMode.EaseInOut });
             _translate.X = _translate.Y = 0;
             _scale.ScaleX = _scale.ScaleY = 1;
 

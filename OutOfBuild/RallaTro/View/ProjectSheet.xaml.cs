@@ -108,11 +108,11 @@ namespace RallaTro.View
 
         private void ScrollTimerOnTick(object sender, EventArgs eventArgs)
         {
-            Dispatcher.Invoke((Action) (() =>
+            Dispatcher.Invoke(() =>
             {
                   var scrollDir = _scrollTimer.Tag as BackBtn;
                   Scroll(scrollDir);
-            }));
+            });
         }
         private void ScrollUp_OnTouchUp(object sender, TouchEventArgs e)
         {
@@ -182,8 +182,7 @@ namespace RallaTro.View
             var e = eventArgs as SelectionEventArgs;
             if (e != null)
             {
-                var positif = e.Positif;
-                StartTranslation(positif);
+                StartTranslation(e.Positif);
             }
         }
 
@@ -204,7 +203,7 @@ namespace RallaTro.View
             Storyboard.SetTarget(animation1, Image1);
             Storyboard.SetTargetProperty(animation1, new PropertyPath("(Offset)"));
             _sb.Children.Add(animation1);
-            _sb.Completed += (param0, param1) =>
+            _sb.Completed += (sender, e) =>
             {
                 // Dispose may already have cleared the view model when the storyboard finishes.
                 if (ViewModel != null)
@@ -280,8 +279,8 @@ namespace RallaTro.View
 
                     if (_isComingBack == false)
                     {
-                        var element = this as FrameworkElement;
-                        var stage = App.MainContainer as FrameworkElement;
+                        var element = this;
+                        var stage = App.MainContainer;
                         if (stage != null && element != null && element.IsDescendantOf(stage))
                         {
                             var itemBounds = element.TransformToAncestor(stage).TransformBounds(
@@ -410,7 +409,7 @@ namespace RallaTro.View
                 }
 
  
-                Dispatcher.Invoke((Action)(() =>
+                Dispatcher.Invoke(() =>
                 {
 
                     if (InfoBlock != null && InfoBlock.Document != null)
@@ -419,9 +418,9 @@ namespace RallaTro.View
                         InfoBlock = null;
                     }
                     RenderTransform = null;
-                }));
+                });
 
-                Dispatcher.Invoke((Action)(() =>
+                Dispatcher.Invoke(() =>
                 {
                     if (ViewModel == null || ViewModel.Model == null || ViewModel.Model.ImageList == null) return;
 
@@ -430,10 +429,10 @@ namespace RallaTro.View
                     {
                         // Only items that have a generated container are cleaned; items without
                         // one return null and are skipped.
-                        var contentPresenter = (Image1.ItemContainerGenerator.ContainerFromItem(i) as ListBoxItem);
-                        if (contentPresenter == null) continue;
+                        var container = (Image1.ItemContainerGenerator.ContainerFromItem(i) as ListBoxItem);
+                        if (container == null) continue;
 
-                        var grid = contentPresenter.GetChildOfType<Grid>();
+                        var grid = container.GetChildOfType<Grid>();
                         if (grid != null)
                         {
                             var cp = grid.Children[0] as ContentPresenter;
@@ -458,9 +457,9 @@ namespace RallaTro.View
                             }
                             grid.Children.Clear();
                         }
-                        if (contentPresenter != null)
+                        if (container != null)
                         {
-                            contentPresenter.Content = null;
+                            container.Content = null;
                         }
                     }
 
@@ -476,7 +475,7 @@ namespace RallaTro.View
                         ProjectSheetContent.ManipulationInertiaStarting -= OnManipulationInertiaStarting;
                         ProjectSheetContent.ManipulationCompleted -= OnManipulationCompleted;
                     }
-                }));
+                });
             }
         }
 

@@ -180,8 +180,8 @@ namespace RallaTro.ViewModel
 			// change mid-transition.
 			var sheetScreen = CurrentScreen as SheetScreenViewModel;
 			if (sheetScreen != null && sheetScreen.Animating) return;
-			var senderView = sender as SheetTabViewModel;
-			if (senderView != null) senderView.ButtonState = Model.EButtonState.Pressed;
+			var senderTab = sender as SheetTabViewModel;
+			if (senderTab != null) senderTab.ButtonState = Model.EButtonState.Pressed;
 			foreach (var button in SheetBtnCollection)
 			{
 				// Reference comparison: every tab except the sender goes back to Default, keeping
@@ -193,7 +193,7 @@ namespace RallaTro.ViewModel
 
 			// A sender that is not a SheetTabViewModel gives null here, and SetNewScreen would
 			// throw on it.
-			SetNewScreen(senderView);
+			SetNewScreen(senderTab);
 		}
 
 		private void SetNewScreen(SheetTabViewModel sheetBtnViewModel)

@@ -204,7 +204,7 @@ namespace RallaTro.ViewModel
 		{
 			// The update runs 400 ms later on a pool thread, not the UI thread; out-of-range
 			// indices are ignored.
-			Task.Delay(400).ContinueWith(param0 =>
+			Task.Delay(400).ContinueWith(task =>
 			{
 				if (PoiCollection.Count > selectionIndex)
 				{

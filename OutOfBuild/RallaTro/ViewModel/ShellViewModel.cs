@@ -870,21 +870,20 @@ namespace RallaTro.ViewModel
 
                 if (NetworkPoi != null)
                 {
-                    ProjectViewModel metro = null;
+                    ProjectViewModel networkProject = null;
                     foreach (var projectViewModel in NetworkPoi)
                     {
                         if (projectViewModel.ProjectSheet == obj.Sender)
                         {
-                            metro = projectViewModel;
+                            networkProject = projectViewModel;
                             break;
                         }
                     }
-                    if (metro != null)
+                    if (networkProject != null)
                     {
                         // The link ends 20 px right of the network marker. A marker at (813, 470)
                         // gives an end point at (833, 470).
-                        var init = metro.ProjectPoi.ScreenPos;
-                        var newPos = new Point(init.X+20, metro.ProjectPoi.ScreenPos.Y);
+                        var newPos = new Point(networkProject.ProjectPoi.ScreenPos.X + 20, networkProject.ProjectPoi.ScreenPos.Y);
                         Link.Add(new DynamicLinkViewModel()
                         {
                             Id = obj.Sender.Id,
@@ -1079,8 +1078,7 @@ namespace RallaTro.ViewModel
                 // Walks backwards so the loop stays valid if Close removes items from FreePoi.
                 for (int i = FreePoi.Count - 1; i >= 0; i--)
                 {
-                    ProjectViewModel projectViewModel = FreePoi[i];
-                    projectViewModel.Close();
+                    FreePoi[i].Close();
                 }
             }
             AnruVisible = ModesViewModel.AnruBtn.ButtonState == EButtonState.Pressed;

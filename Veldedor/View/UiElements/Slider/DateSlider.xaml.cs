@@ -183,7 +183,7 @@ namespace Veldedor.View.UiElements.Slider
 
             // Picks the first button whose distance is within 1 px of the minimum. An empty
             // collection throws in Min.
-            double distance = ViewModel.BtnCollection.Min(tmp => Math.Abs(_mTranslation.Y - tmp.Y));
+            double distance = ViewModel.BtnCollection.Min(button => Math.Abs(_mTranslation.Y - button.Y));
 
             foreach (SliderBtnViewModel sliderBtnViewModel in ViewModel.BtnCollection)
             {

@@ -145,7 +145,7 @@ namespace Veldedor.View.UiElements.Slider
         {
             //Mise en magnétisme du thumb en fin de translation
             SliderBtnViewModel sliderBtnViewModel =
-                ViewModel.BtnCollection.First(n => Math.Abs(Math.Abs(TranslateX - n.X) - ViewModel.BtnCollection.Min(tmp => Math.Abs(TranslateX - tmp.X))) < 1);
+                ViewModel.BtnCollection.First(n => Math.Abs(Math.Abs(TranslateX - n.X) - ViewModel.BtnCollection.Min(button => Math.Abs(TranslateX - button.X))) < 1);
 
             // Calls the view model directly, not the button's TouchCommand.
             ViewModel.OnTouch(sliderBtnViewModel, new EventArgs());

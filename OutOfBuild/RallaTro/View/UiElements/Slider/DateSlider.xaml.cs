@@ -79,9 +79,9 @@ namespace RallaTro.View.UiElements.Slider
             // Deferred to Loaded dispatcher priority. BtnCollection must hold at least one button.
             Dispatcher.BeginInvoke(DispatcherPriority.Loaded, new Action(() =>
             {
-                var tmp = ViewModel.BtnCollection[0];
+                var firstButton = ViewModel.BtnCollection[0];
                 // The thumb sits 12 above its button and uses the same arc formula as TranslateY.
-                _mTranslation.Y = tmp.Y - 12;
+                _mTranslation.Y = firstButton.Y - 12;
 
                 _mTranslation.X = Math.Sqrt(Math.Pow(219, 2) - Math.Pow(_mTranslation.Y - 160, 2));
                 _mTranslation.X += -149;
@@ -96,8 +96,8 @@ namespace RallaTro.View.UiElements.Slider
         // ReSharper disable once TooManyDeclarations
         private void ViewModelOnDateChanged(object sender, EventArgs eventArgs)
         {
-            var tmp = sender as SliderBtnViewModel;
-            _wantedValue = tmp.Y - 12;
+            var button = sender as SliderBtnViewModel;
+            _wantedValue = button.Y - 12;
 
             // Restarting the timer drops any running animation and starts a new one from the
             // current position.
@@ -162,13 +162,13 @@ namespace RallaTro.View.UiElements.Slider
         {
             // Min throws on an empty BtnCollection. The loop takes the first button within 1 of
             // the minimum, so nearest is never null.
-            var tmp = ViewModel.BtnCollection.Min(tmp2 => Math.Abs(_mTranslation.Y - tmp2.Y));
+            var minDistance = ViewModel.BtnCollection.Min(button => Math.Abs(_mTranslation.Y - button.Y));
             SliderBtnViewModel nearest = null;
 
             // ReSharper disable once LoopCanBeConvertedToQuery
             foreach (var slider in ViewModel.BtnCollection)
             {
-                if (Math.Abs(Math.Abs(_mTranslation.Y - slider.Y) - tmp) < 1)
+                if (Math.Abs(Math.Abs(_mTranslation.Y - slider.Y) - minDistance) < 1)
                 {
                     nearest = slider;
                     break;
@@ -196,7 +196,7 @@ namespace RallaTro.View.UiElements.Slider
 
             if (Thumb != null)
             {
-                if ((TransformGroup) Thumb.RenderTransform != null)
+                if (Thumb.RenderTransform != null)
                     ((TransformGroup) Thumb.RenderTransform).Children.Clear();
                 Thumb.ManipulationDelta -= OnManipulationDelta;
                 Thumb.ManipulationCompleted -= OnManipulationCompleted;

@@ -70,7 +70,7 @@ namespace RallaTro.View.UiElements.Slider
 
             // Stops after 13 ticks (count 195 ≥ 185), or earlier once within 0.1 of the target, and
             // puts the thumb on the target, which 13 × 15/200 = 0.975 of the offset falls short of.
-            if (_count >= 185 || Math.Abs(TranslateX - _wantedValue) < 0.1)
+            if (_count >= Duration - RefreshRate || Math.Abs(TranslateX - _wantedValue) < 0.1)
             {
                 TranslateX = _wantedValue;
                 _timer.Stop();
@@ -85,10 +85,10 @@ namespace RallaTro.View.UiElements.Slider
 
             Dispatcher.BeginInvoke(DispatcherPriority.Loaded, new Action(() =>
             {
-                var tmp = ViewModel.BtnCollection[0];
+                var firstButton = ViewModel.BtnCollection[0];
 
                 // The thumb sits 2 left of its button. BtnCollection needs at least one item.
-                TranslateX = tmp.X - 2;
+                TranslateX = firstButton.X - 2;
             }));
         }
 
@@ -96,8 +96,8 @@ namespace RallaTro.View.UiElements.Slider
         {
             // The sender must be a SliderBtnViewModel. Restarting the timer drops any running
             // animation.
-            var tmp = sender as SliderBtnViewModel;
-            _wantedValue = tmp.X - 2;
+            var button = sender as SliderBtnViewModel;
+            _wantedValue = button.X - 2;
             _offset = _wantedValue - TranslateX;
             _count = 0;
 
@@ -142,7 +142,7 @@ namespace RallaTro.View.UiElements.Slider
         private void OnManipulationCompleted(object sender, ManipulationCompletedEventArgs e)
         {
             // The nearest 
-            var nearest = ViewModel.BtnCollection.First(n => Math.Abs(Math.Abs(TranslateX - n.X) - ViewModel.BtnCollection.Min(tmp => Math.Abs(TranslateX - tmp.X))) < 1);
+            var nearest = ViewModel.BtnCollection.First(n => Math.Abs(Math.Abs(TranslateX - n.X) - ViewModel.BtnCollection.Min(button => Math.Abs(TranslateX - button.X))) < 1);
             // nearest is the first button within 1 of the minimum distance. First and Min throw on
             // an empty BtnCollection.
             ViewModel.OnTouch(nearest, new EventArgs());

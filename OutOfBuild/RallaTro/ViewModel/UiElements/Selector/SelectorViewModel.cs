@@ -65,7 +65,7 @@ namespace RallaTro.ViewModel.UiElements.Selector
                 // timer stops itself in its own tick; after a Release in that second there is no
                 // item to select.
                 var tempTimer = new DispatcherTimer { Interval = new TimeSpan(0,0,0,1)};
-                tempTimer.Tick+=(param0, param1) =>
+                tempTimer.Tick+=(sender, e) =>
                 {
                     if (SelectorItemCollection.Count > 0)
                         App.EventAggregator.GetEvent<SelectionEvent>().Publish(new SelectionEventArgs
