@@ -177,13 +177,13 @@ namespace Veldedor.View
             ViewModel.Animating = true;
             // Each change moves the gallery by one item over 1 s. HoldEnd keeps the final Offset.
             var targetOffset = positif ? 1 : -1;
-            DoubleAnimation translation = new DoubleAnimation(Image1.Offset, Image1.Offset + targetOffset,
+            DoubleAnimation translation = new DoubleAnimation(Gallery.Offset, Gallery.Offset + targetOffset,
                TimeSpan.FromSeconds(1), FillBehavior.HoldEnd);
             translation.BeginTime = TimeSpan.FromSeconds(0);
 
             _sb = new Storyboard();
 
-            Storyboard.SetTarget(translation, Image1);
+            Storyboard.SetTarget(translation, Gallery);
             Storyboard.SetTargetProperty(translation, new PropertyPath("(Offset)"));
 
             _sb.Children.Add(translation);
@@ -400,7 +400,7 @@ namespace Veldedor.View
                     foreach (var item in ViewModel.Model.ImageList) {
                         // ContainerFromItem returns null for items that have no generated
                         // container.
-                        var container = Image1.ItemContainerGenerator.ContainerFromItem(item) as ListBoxItem;
+                        var container = Gallery.ItemContainerGenerator.ContainerFromItem(item) as ListBoxItem;
                         var grid = Ui.GetChildOfType<Grid>(container);
                         if (grid != null) {
                             var presenter = grid.Children[0] as ContentPresenter;
@@ -425,7 +425,7 @@ namespace Veldedor.View
 
                     ViewModel = null;
                     DataContext = null;
-                    Image1 = null;
+                    Gallery = null;
 
 
                     if (ProjectSheetContent != null) {

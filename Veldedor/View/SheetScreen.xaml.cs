@@ -51,8 +51,8 @@ namespace Veldedor.View
             if (newScreen != null)
             {
                 newScreen.SelectorViewModel.IndexChanged += OnIndexChanged;
-                Image1.BeginAnimation(LoopingListBox.OffsetProperty, null);
-                Image1.Offset = newScreen.SelectorViewModel.CurrentIndex;
+                Gallery.BeginAnimation(LoopingListBox.OffsetProperty, null);
+                Gallery.Offset = newScreen.SelectorViewModel.CurrentIndex;
                 if (oldScreen == null && newScreen.ButtonState == EButtonState.Default)
                 {
                     newScreen.StartSelector();
@@ -74,7 +74,7 @@ namespace Veldedor.View
             Dispatcher.BeginInvoke(DispatcherPriority.Render, new System.Action(() =>
             {
                 ViewModel.ButtonState = ViewModel.ButtonState;
-                Image1.Offset = Image1.Offset;
+                Gallery.Offset = Gallery.Offset;
             }));
         }
 
@@ -98,7 +98,7 @@ namespace Veldedor.View
             if (args == null) return;
             
             // Offset is the number of steps. Example: Positif false with Offset 2 animates
-            // Image1.Offset from its current value to that value − 2.
+            // Gallery.Offset from its current value to that value − 2.
             StartTranslation(args.Positif, args.Offset);
             ViewModel.GoToIndex(args.SelectionIndex);
         }
@@ -110,13 +110,13 @@ namespace Veldedor.View
 
             // HoldEnd keeps the animated value in place. The next transition reads that held
             // value, so successive steps add up.
-            var offsetAnimation = new DoubleAnimation(Image1.Offset, Image1.Offset + coeff, TimeSpan.FromSeconds(0.8),
+            var offsetAnimation = new DoubleAnimation(Gallery.Offset, Gallery.Offset + coeff, TimeSpan.FromSeconds(0.8),
                 FillBehavior.HoldEnd) { BeginTime = TimeSpan.FromSeconds(0) };
             // The title and info button dim during 0–0.2 s and return during 0.6–0.8 s, ending
             // with the carousel move.
-            var animationOut1 = new DoubleAnimation(TextBlock.Opacity, 0.1, TimeSpan.FromSeconds(0.2),
+            var animationOutTitle = new DoubleAnimation(TextBlock.Opacity, 0.1, TimeSpan.FromSeconds(0.2),
                 FillBehavior.HoldEnd) { BeginTime = TimeSpan.FromSeconds(0) }; // 1st title opacity anim
-            var animationIn1 = new DoubleAnimation(0.1, 1, TimeSpan.FromSeconds(0.2), FillBehavior.HoldEnd)
+            var animationInTitle = new DoubleAnimation(0.1, 1, TimeSpan.FromSeconds(0.2), FillBehavior.HoldEnd)
             { BeginTime = TimeSpan.FromSeconds(0.6) };  // 2nd title opacity anim
 
             var animationOutInfoBtn = new DoubleAnimation(TextBlock.Opacity, 0.1, TimeSpan.FromSeconds(0.2),
@@ -126,23 +126,23 @@ namespace Veldedor.View
 
             Sb = new Storyboard();
 
-            Storyboard.SetTarget(offsetAnimation, Image1);
-            Storyboard.SetTarget(animationOut1, TextBlock);
-            Storyboard.SetTarget(animationIn1, TextBlock);
+            Storyboard.SetTarget(offsetAnimation, Gallery);
+            Storyboard.SetTarget(animationOutTitle, TextBlock);
+            Storyboard.SetTarget(animationInTitle, TextBlock);
 
             Storyboard.SetTarget(animationOutInfoBtn, InfoBtn);
             Storyboard.SetTarget(animationInInfoBtn, InfoBtn);
 
             Storyboard.SetTargetProperty(offsetAnimation, new PropertyPath("(Offset)"));
-            Storyboard.SetTargetProperty(animationOut1, new PropertyPath("(Opacity)"));
-            Storyboard.SetTargetProperty(animationIn1, new PropertyPath("(Opacity)"));
+            Storyboard.SetTargetProperty(animationOutTitle, new PropertyPath("(Opacity)"));
+            Storyboard.SetTargetProperty(animationInTitle, new PropertyPath("(Opacity)"));
 
             Storyboard.SetTargetProperty(animationOutInfoBtn, new PropertyPath("(Opacity)"));
             Storyboard.SetTargetProperty(animationInInfoBtn, new PropertyPath("(Opacity)"));
 
             Sb.Children.Add(offsetAnimation);
-            Sb.Children.Add(animationOut1);
-            Sb.Children.Add(animationIn1);
+            Sb.Children.Add(animationOutTitle);
+            Sb.Children.Add(animationInTitle);
 
             Sb.Children.Add(animationOutInfoBtn);
             Sb.Children.Add(animationInInfoBtn);

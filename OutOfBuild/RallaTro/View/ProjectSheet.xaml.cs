@@ -192,7 +192,7 @@ namespace RallaTro.View
             var value = positif ? 1 : -1;
 
             // Slide the gallery one item over one second. HoldEnd keeps the new offset.
-            var animation1 = new DoubleAnimation(Image1.Offset, Image1.Offset + value,
+            var animation1 = new DoubleAnimation(Gallery.Offset, Gallery.Offset + value,
                                                                      new Duration(TimeSpan.FromSeconds(1)),
                                                                      FillBehavior.HoldEnd)
             {
@@ -200,7 +200,7 @@ namespace RallaTro.View
             };
             // Each slide replaces _sb, so Dispose removes only the latest storyboard.
             _sb = new Storyboard();
-            Storyboard.SetTarget(animation1, Image1);
+            Storyboard.SetTarget(animation1, Gallery);
             Storyboard.SetTargetProperty(animation1, new PropertyPath("(Offset)"));
             _sb.Children.Add(animation1);
             _sb.Completed += (sender, e) =>
@@ -429,7 +429,7 @@ namespace RallaTro.View
                     {
                         // Only items that have a generated container are cleaned; items without
                         // one return null and are skipped.
-                        var container = (Image1.ItemContainerGenerator.ContainerFromItem(i) as ListBoxItem);
+                        var container = (Gallery.ItemContainerGenerator.ContainerFromItem(i) as ListBoxItem);
                         if (container == null) continue;
 
                         var grid = container.GetChildOfType<Grid>();
@@ -466,7 +466,7 @@ namespace RallaTro.View
                     // Clear the view model only after the loop, which reads ImageList from it.
                     ViewModel = null;
                     DataContext = null;
-                    Image1 = null;
+                    Gallery = null;
 
                     if (ProjectSheetContent != null)
                     {
